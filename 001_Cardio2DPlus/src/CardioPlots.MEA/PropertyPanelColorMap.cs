@@ -1,0 +1,9 @@
+namespace CardioPlots.MEA
+{
+    /// <summary>
+    /// Settings of PanelColorMap.
+    /// </summary>
+    public class PropertyPanelColorMap
+    {
+    }
+}

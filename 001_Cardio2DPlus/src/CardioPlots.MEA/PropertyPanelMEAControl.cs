@@ -1,0 +1,9 @@
+namespace CardioPlots.MEA
+{
+    /// <summary>
+    /// Settings of PanelMEAControl.
+    /// </summary>
+    public class PropertyPanelMEAControl
+    {
+    }
+}
