@@ -44,6 +44,15 @@ namespace Branelor.Tools
       return (long)Math.Round(value * factor, MidpointRounding.AwayFromZero);
     }
 
+    /// <summary>A voltage text such as "-50 µV" or "-1 mV" in nV; a text without a number gives 0.</summary>
+    internal static long Voltage(string text)
+    {
+      double value;
+      string unit = Split(text, out value);
+      double factor = unit == "µV" ? 1e3 : unit == "mV" ? 1e6 : unit == "V" ? 1e9 : 1;
+      return (long)Math.Round(value * factor, MidpointRounding.AwayFromZero);
+    }
+
     /// <summary>Splits "± 1.5 ms" into the number 1.5 and the unit "ms".</summary>
     private static string Split(string text, out double value)
     {
