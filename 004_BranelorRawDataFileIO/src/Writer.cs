@@ -221,7 +221,7 @@ namespace Branelor.RawDataFileIO
 
             foreach (Guid stream in hdr.FrameStreams.Keys)
 			{
-				WriteHeaderField(50, "RecordingStreamID", hdr.FrameStreams[stream].Stream.ToString());
+				WriteHeaderField(100, "RecordingStreamID", hdr.FrameStreams[stream].Stream.ToString());
 				WriteHeaderField(50, "RecordingDataType", hdr.FrameStreams[stream].StreamType.ToString());
 				WriteHeaderField(50, "RecordingDataSubType", hdr.FrameStreams[stream].DataSubType.ToString());
 				WriteHeaderField(200, "Label", hdr.FrameStreams[stream].Label);
@@ -308,7 +308,7 @@ namespace Branelor.RawDataFileIO
 		{
 			foreach (Guid stream in hdr.AnalogStreams.Keys)
 			{
-				WriteHeaderField(50, "RecordingStreamID", hdr.AnalogStreams[stream].Stream.ToString());
+				WriteHeaderField(100, "RecordingStreamID", hdr.AnalogStreams[stream].Stream.ToString());
 				WriteHeaderField(50, "RecordingDataType", hdr.AnalogStreams[stream].StreamType.ToString());
 				WriteHeaderField(50, "RecordingDataSubType", hdr.AnalogStreams[stream].DataSubType.ToString());
 				WriteHeaderField(200, "Label", hdr.AnalogStreams[stream].Label);
@@ -355,7 +355,7 @@ namespace Branelor.RawDataFileIO
 		{
 			foreach (Guid stream in hdr.EventStreams.Keys)
 			{
-				WriteHeaderField(50, "RecordingStreamID", hdr.EventStreams[stream].Stream.ToString());
+				WriteHeaderField(100, "RecordingStreamID", hdr.EventStreams[stream].Stream.ToString());
 				WriteHeaderField(50, "RecordingDataType", hdr.EventStreams[stream].StreamType.ToString());
 				WriteHeaderField(50, "RecordingDataSubType", hdr.EventStreams[stream].DataSubType.ToString());
 				WriteHeaderField(200, "Label", hdr.EventStreams[stream].Label);
@@ -415,7 +415,7 @@ namespace Branelor.RawDataFileIO
 			WriteHeaderField(50, "AnalogUnitType", ch.Unit.Type.ToString());
 			WriteHeaderField(50, "AnalogUnitExponent", ch.Unit.Exponent.ToString());
 			WriteHeaderField(50, "AnalogConversionFactor", ch.ConversionFactor.ToString());
-			WriteHeaderField(20, "AnalogElectrodeGroup", ch.ElectrodeGroup.ToString());
+			WriteHeaderField(50, "AnalogElectrodeGroup", ch.ElectrodeGroup.ToString());
 			WriteHeaderField(50, "AnalogTick", ch.Tick.ToString());
 			WriteHeaderField(50, "HighPassFilterType", ch.HighPassFilterType);
 			WriteHeaderField(50, "HighPassFilterOrder", ch.HighPassFilterOrder.ToString());
@@ -433,7 +433,7 @@ namespace Branelor.RawDataFileIO
 		{
 			foreach (Guid stream in hdr.TimeStampStreams.Keys)
 			{
-				WriteHeaderField(50, "RecordingStreamID", hdr.TimeStampStreams[stream].Stream.ToString());
+				WriteHeaderField(100, "RecordingStreamID", hdr.TimeStampStreams[stream].Stream.ToString());
 				WriteHeaderField(50, "RecordingDataType", hdr.TimeStampStreams[stream].StreamType.ToString());
 				WriteHeaderField(50, "RecordingDataSubType", hdr.TimeStampStreams[stream].DataSubType.ToString());
 				WriteHeaderField(200, "Label", hdr.TimeStampStreams[stream].Label);
@@ -487,7 +487,7 @@ namespace Branelor.RawDataFileIO
 		{
 			foreach (Guid stream in hdr.SegmentStreams.Keys)
 			{
-				WriteHeaderField(50, "RecordingStreamID", hdr.SegmentStreams[stream].Stream.ToString());
+				WriteHeaderField(100, "RecordingStreamID", hdr.SegmentStreams[stream].Stream.ToString());
 				WriteHeaderField(50, "RecordingDataType", hdr.SegmentStreams[stream].StreamType.ToString());
 				WriteHeaderField(50, "RecordingDataSubType", hdr.SegmentStreams[stream].DataSubType.ToString());
 				WriteHeaderField(200, "Label", hdr.SegmentStreams[stream].Label);
@@ -947,7 +947,7 @@ namespace Branelor.RawDataFileIO
 				else
 				{
 					//if overflow, then crop the content.
-					content_padded = field + ": " + content.Substring(0, size - field.Length - 3);
+					content_padded = field + ": " + content.Substring(0, size - field.Length - 4);
 				}
 			}
 			else

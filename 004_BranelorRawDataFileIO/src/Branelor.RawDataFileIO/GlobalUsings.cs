@@ -1,0 +1,2 @@
+// Dispatcher.cs derives from Branelor.Dispatcher.DispatcherBase but imports only Branelor.DataStream.
+global using Branelor.Dispatcher;
