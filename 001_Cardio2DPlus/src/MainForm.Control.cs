@@ -12,7 +12,7 @@ using IxvoVex;
 using Branelor.Tools;
 using System.Reflection;
 using Branelor.RawDataFileIO;
-using Branelor.CardioFileIO.PropertyExperiment;
+using static Branelor.CardioFileIO.PropertyExperiment;
 using Branelor.Dispatcher;
 using Branelor.DataStream;
 using Branelor.Utility.Settings;

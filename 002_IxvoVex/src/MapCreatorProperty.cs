@@ -97,6 +97,51 @@ namespace IxvoVex
         EvtReset?.Invoke(new ResetEventArgs(this));
     }
 
+
+    /// <summary>Write the stored settings (scale, look, missing data) to an XML writer.</summary>
+    public void Write(XmlWriter writer)
+    {
+      writer.WriteStartElement(name);
+      writer.WriteElementString("MinAuto", XmlConvert.ToString(minAuto));
+      writer.WriteElementString("MaxAuto", XmlConvert.ToString(maxAuto));
+      writer.WriteElementString("Min", XmlConvert.ToString(min));
+      writer.WriteElementString("Max", XmlConvert.ToString(max));
+      writer.WriteElementString("MissingChannelInterpolation", missingChannelInterpolation.ToString());
+      writer.WriteElementString("MissingDataInterpolation", missingDataInterpolation.ToString());
+      writer.WriteElementString("MapColor", mapColor.ToString());
+      writer.WriteElementString("MapContour", mapContour.ToString());
+      writer.WriteElementString("MapArrow", mapArrow.ToString());
+      writer.WriteElementString("ShowTimeStamp", showTimeStamp.ToString());
+      writer.WriteEndElement(); // name
+    }
+
+    /// <summary>Read the stored settings from an XML reader placed on (or just before) the
+    /// element, without raising events.</summary>
+    public void Read(XmlReader reader)
+    {
+      if (!reader.IsStartElement(name)) {
+        throw new System.FieldAccessException("Cannot read map settings from settings file.");
+      }
+      while (reader.Read()) {
+        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+          break;
+        }
+        if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+          switch (reader.Name) {
+            case "MinAuto": minAuto = XmlConvert.ToBoolean(reader.ReadString()); break;
+            case "MaxAuto": maxAuto = XmlConvert.ToBoolean(reader.ReadString()); break;
+            case "Min": min = XmlConvert.ToInt64(reader.ReadString()); break;
+            case "Max": max = XmlConvert.ToInt64(reader.ReadString()); break;
+            case "MissingChannelInterpolation": missingChannelInterpolation = (Interpolate.enMissingData)Enum.Parse(typeof(Interpolate.enMissingData), reader.ReadString()); break;
+            case "MissingDataInterpolation": missingDataInterpolation = (Interpolate.enMissingData)Enum.Parse(typeof(Interpolate.enMissingData), reader.ReadString()); break;
+            case "MapColor": mapColor = (enMapColor)Enum.Parse(typeof(enMapColor), reader.ReadString()); break;
+            case "MapContour": mapContour = (enMapContour)Enum.Parse(typeof(enMapContour), reader.ReadString()); break;
+            case "MapArrow": mapArrow = (enMapArrow)Enum.Parse(typeof(enMapArrow), reader.ReadString()); break;
+            case "ShowTimeStamp": showTimeStamp = (enShowTimeStamp)Enum.Parse(typeof(enShowTimeStamp), reader.ReadString()); break;
+          }
+        }
+      }
+    }
     private void MinMaxAutoChanged()
     {
       if (Notify)

@@ -80,6 +80,58 @@ namespace Branelor.CardioFileIO
       }
     }
 
+
+    /// <summary>Write contents to XML writer.</summary>
+    internal void Write(XmlWriter writer)
+    {
+      writer.WriteStartElement(name);
+      writer.WriteElementString("AveragerOn", XmlConvert.ToString(AveragerOn));
+      writer.WriteElementString("QTAnalyzerOn", XmlConvert.ToString(QTAnalyzerOn));
+      foreach (PropertyAnalyzeRecording recording in recordings.Values)
+        recording.Write(writer);
+      writer.WriteEndElement(); // name
+    }
+
+    /// <summary>Read contents from XML reader placed on the element; the recordings read replace
+    /// all others. No event is raised here: SettingsMEA raises All once everything is read.</summary>
+    internal void Read(XmlReader reader)
+    {
+      if (!reader.IsStartElement(name)) {
+        throw new System.FieldAccessException("Cannot read analysis settings from settings file.");
+      }
+      recordings.Clear();
+      while (reader.Read()) {
+        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+          break;
+        }
+        if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+          if ("AveragerOn" == reader.Name) {
+            AveragerOn = XmlConvert.ToBoolean(reader.ReadString());
+          }
+          else if ("QTAnalyzerOn" == reader.Name) {
+            QTAnalyzerOn = XmlConvert.ToBoolean(reader.ReadString());
+          }
+          else if ("Recording" == reader.Name) {
+            var recording = new PropertyAnalyzeRecording(this, -1);
+            recording.Read(reader);
+            recordings[recording.RecordingID] = recording;
+          }
+        }
+      }
+    }
+
+    /// <summary>Drops the parameters of every recording.</summary>
+    internal void Clear()
+    {
+      recordings.Clear();
+    }
+
+    /// <summary>Raises the changed event with All for every recording.</summary>
+    internal void NotifyAll()
+    {
+      foreach (PropertyAnalyzeRecording recording in recordings.Values)
+        OnRecordingChanged(recording, PropertyAnalyzeRecording.enValue.All);
+    }
     internal void OnRecordingChanged(PropertyAnalyzeRecording recording, PropertyAnalyzeRecording.enValue changedValue)
     {
       EvtPropertyAnalyzeRecordingChanged?.Invoke(this, new PropertyAnalyzeRecordingChangedEventArgs(recording, changedValue));

@@ -29,6 +29,36 @@ namespace Branelor.CardioFileIO
 
       public long Start { get; set; }
       public long Stop { get; set; }
+
+      /// <summary>Write contents to XML writer.</summary>
+      internal void Write(XmlWriter writer)
+      {
+        writer.WriteStartElement(name);
+        writer.WriteElementString("Start", XmlConvert.ToString(Start));
+        writer.WriteElementString("Stop", XmlConvert.ToString(Stop));
+        writer.WriteEndElement(); // name
+      }
+
+      /// <summary>Read contents from XML reader placed on the element.</summary>
+      internal void Read(XmlReader reader)
+      {
+        if (!reader.IsStartElement(name)) {
+          throw new System.FieldAccessException("Cannot read cut-out from settings file.");
+        }
+        while (reader.Read()) {
+          if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+            break;
+          }
+          if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+            if ("Start" == reader.Name) {
+              Start = XmlConvert.ToInt64(reader.ReadString());
+            }
+            if ("Stop" == reader.Name) {
+              Stop = XmlConvert.ToInt64(reader.ReadString());
+            }
+          }
+        }
+      }
     }
 
     /// <summary>The analysis settings told of every change.</summary>
@@ -127,6 +157,82 @@ namespace Branelor.CardioFileIO
     private enTDetectionTarget tDetectorDetectionMode = enTDetectionTarget.Max;
     public enTDetectionTarget TDetectorDetectionMode { get { return tDetectorDetectionMode; } set { Set(ref tDetectorDetectionMode, value, enValue.TDetectorDetectionMode); } }
 
+
+    /// <summary>Write contents to XML writer.</summary>
+    internal void Write(XmlWriter writer)
+    {
+      writer.WriteStartElement(name);
+      writer.WriteElementString("RecordingID", XmlConvert.ToString(RecordingID));
+      writer.WriteElementString("AnalyzeThisRecording", XmlConvert.ToString(analyzeThisRecording));
+      writer.WriteStartElement("RawDataCutOuts");
+      foreach (CutOut cutOut in rawDataCutOuts)
+        cutOut.Write(writer);
+      writer.WriteEndElement();
+      writer.WriteElementString("DetectMinRiseTime", detectMinRiseTimeAS);
+      writer.WriteElementString("DetectMaxRiseTime", detectMaxRiseTimeAS);
+      writer.WriteElementString("DetectDeadTime", detectDeadTimeAS);
+      writer.WriteElementString("DetectSearchInterval", detectSearchIntervalAS);
+      writer.WriteElementString("DetectFixedThreshold", detectFixedThresholdAS);
+      writer.WriteElementString("DetectStdDevFactor", detectStdDevFactorAS);
+      writer.WriteElementString("HBDetectMode", hbDetectMode.ToString());
+      writer.WriteElementString("HBMinMaxMode", hbMinMaxMode.ToString());
+      writer.WriteElementString("HBTimeStampType", hbTimeStampType.ToString());
+      writer.WriteElementString("AveragePreHBInterval", XmlConvert.ToString(averagePreHBInterval));
+      writer.WriteElementString("AveragePostHBInterval", XmlConvert.ToString(averagePostHBInterval));
+      writer.WriteElementString("MinimumClusterChannels", XmlConvert.ToString(minimumClusterChannels));
+      writer.WriteElementString("PropagationTimeMax", XmlConvert.ToString(propagationTimeMax));
+      writer.WriteElementString("PropagationPath", propagationPath.ToString());
+      writer.WriteStartElement("PropagationPathElectrodeIDs");
+      foreach (int id in propagationPathElectrodeIDs)
+        writer.WriteElementString("ElectrodeID", XmlConvert.ToString(id));
+      writer.WriteEndElement();
+      writer.WriteElementString("TDetectorSearchStart", XmlConvert.ToString(tDetectorSearchStart));
+      writer.WriteElementString("TDetectorDiffNeighbours", XmlConvert.ToString(tDetectorDiffNeighbours));
+      writer.WriteElementString("TDetectorDetectionMode", tDetectorDetectionMode.ToString());
+      writer.WriteEndElement(); // name
+    }
+
+    /// <summary>Read contents from XML reader placed on the element, without raising events.</summary>
+    internal void Read(XmlReader reader)
+    {
+      if (!reader.IsStartElement(name)) {
+        throw new System.FieldAccessException("Cannot read analysis parameters from settings file.");
+      }
+      while (reader.Read()) {
+        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+          break;
+        }
+        if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+          switch (reader.Name) {
+            case "RecordingID": RecordingID = XmlConvert.ToInt32(reader.ReadString()); break;
+            case "AnalyzeThisRecording": analyzeThisRecording = XmlConvert.ToBoolean(reader.ReadString()); break;
+            case "CutOut":
+              var cutOut = new CutOut();
+              cutOut.Read(reader);
+              rawDataCutOuts.Add(cutOut);
+              break;
+            case "DetectMinRiseTime": detectMinRiseTimeAS = reader.ReadString(); break;
+            case "DetectMaxRiseTime": detectMaxRiseTimeAS = reader.ReadString(); break;
+            case "DetectDeadTime": detectDeadTimeAS = reader.ReadString(); break;
+            case "DetectSearchInterval": detectSearchIntervalAS = reader.ReadString(); break;
+            case "DetectFixedThreshold": detectFixedThresholdAS = reader.ReadString(); break;
+            case "DetectStdDevFactor": detectStdDevFactorAS = reader.ReadString(); break;
+            case "HBDetectMode": hbDetectMode = (enHBDetectMode)Enum.Parse(typeof(enHBDetectMode), reader.ReadString()); break;
+            case "HBMinMaxMode": hbMinMaxMode = (enHBMinMaxMode)Enum.Parse(typeof(enHBMinMaxMode), reader.ReadString()); break;
+            case "HBTimeStampType": hbTimeStampType = (enHBTimeStampType)Enum.Parse(typeof(enHBTimeStampType), reader.ReadString()); break;
+            case "AveragePreHBInterval": averagePreHBInterval = XmlConvert.ToInt64(reader.ReadString()); break;
+            case "AveragePostHBInterval": averagePostHBInterval = XmlConvert.ToInt64(reader.ReadString()); break;
+            case "MinimumClusterChannels": minimumClusterChannels = XmlConvert.ToInt32(reader.ReadString()); break;
+            case "PropagationTimeMax": propagationTimeMax = XmlConvert.ToInt64(reader.ReadString()); break;
+            case "PropagationPath": propagationPath = (enPropagationPath)Enum.Parse(typeof(enPropagationPath), reader.ReadString()); break;
+            case "ElectrodeID": propagationPathElectrodeIDs.Add(XmlConvert.ToInt32(reader.ReadString())); break;
+            case "TDetectorSearchStart": tDetectorSearchStart = XmlConvert.ToInt64(reader.ReadString()); break;
+            case "TDetectorDiffNeighbours": tDetectorDiffNeighbours = XmlConvert.ToInt32(reader.ReadString()); break;
+            case "TDetectorDetectionMode": tDetectorDetectionMode = (enTDetectionTarget)Enum.Parse(typeof(enTDetectionTarget), reader.ReadString()); break;
+          }
+        }
+      }
+    }
     /// <summary>
     /// The spans of [0, duration] that are analysed: all of the recording but its cut-outs, with
     /// each span's bounds moved inwards to multiples of tick. Without cut-outs it is the whole

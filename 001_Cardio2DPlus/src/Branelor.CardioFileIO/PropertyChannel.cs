@@ -53,5 +53,43 @@ namespace Branelor.CardioFileIO
       RecordData = recordData;
       processData = recordData;
     }
+
+    /// <summary>Write contents to XML writer.</summary>
+    internal void Write(XmlWriter writer)
+    {
+      writer.WriteStartElement(name);
+      writer.WriteElementString("ID", XmlConvert.ToString(ID));
+      writer.WriteElementString("Name", Name);
+      writer.WriteElementString("DisplayGridColumn", XmlConvert.ToString(DisplayGridColumn));
+      writer.WriteElementString("DisplayGridRow", XmlConvert.ToString(DisplayGridRow));
+      writer.WriteElementString("RecordData", XmlConvert.ToString(RecordData));
+      writer.WriteElementString("ProcessData", XmlConvert.ToString(processData));
+      writer.WriteElementString("ClusterID", XmlConvert.ToString(clusterID));
+      writer.WriteEndElement(); // name
+    }
+
+    /// <summary>Read contents from XML reader placed on the element.</summary>
+    internal void Read(XmlReader reader)
+    {
+      if (!reader.IsStartElement(name)) {
+        throw new System.FieldAccessException("Cannot read channel from settings file.");
+      }
+      while (reader.Read()) {
+        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+          break;
+        }
+        if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+          switch (reader.Name) {
+            case "ID": ID = XmlConvert.ToInt32(reader.ReadString()); break;
+            case "Name": Name = reader.ReadString(); break;
+            case "DisplayGridColumn": DisplayGridColumn = XmlConvert.ToInt32(reader.ReadString()); break;
+            case "DisplayGridRow": DisplayGridRow = XmlConvert.ToInt32(reader.ReadString()); break;
+            case "RecordData": RecordData = XmlConvert.ToBoolean(reader.ReadString()); break;
+            case "ProcessData": processData = XmlConvert.ToBoolean(reader.ReadString()); break;
+            case "ClusterID": clusterID = XmlConvert.ToInt32(reader.ReadString()); break;
+          }
+        }
+      }
+    }
   }
 }

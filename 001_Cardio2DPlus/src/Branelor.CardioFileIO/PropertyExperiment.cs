@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Xml;
 
@@ -39,6 +38,40 @@ namespace Branelor.CardioFileIO
         Compound = compound;
         Duration = duration;
       }
+
+      /// <summary>Write contents to XML writer.</summary>
+      internal void Write(XmlWriter writer)
+      {
+        writer.WriteStartElement(name);
+        writer.WriteElementString("RecordingID", XmlConvert.ToString(RecordingID));
+        writer.WriteElementString("RecordingType", RecordingType.ToString());
+        writer.WriteElementString("Dose", XmlConvert.ToString(Dose));
+        writer.WriteElementString("Compound", Compound);
+        writer.WriteElementString("Duration", XmlConvert.ToString(Duration));
+        writer.WriteEndElement(); // name
+      }
+
+      /// <summary>Read contents from XML reader placed on the element.</summary>
+      internal void Read(XmlReader reader)
+      {
+        if (!reader.IsStartElement(name)) {
+          throw new System.FieldAccessException("Cannot read recording info from settings file.");
+        }
+        while (reader.Read()) {
+          if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+            break;
+          }
+          if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+            switch (reader.Name) {
+              case "RecordingID": RecordingID = XmlConvert.ToInt32(reader.ReadString()); break;
+              case "RecordingType": RecordingType = (enRecordingType)Enum.Parse(typeof(enRecordingType), reader.ReadString()); break;
+              case "Dose": Dose = XmlConvert.ToInt64(reader.ReadString()); break;
+              case "Compound": Compound = reader.ReadString(); break;
+              case "Duration": Duration = XmlConvert.ToInt64(reader.ReadString()); break;
+            }
+          }
+        }
+      }
     }
 
     public enExperiment Experiment { get; set; } = enExperiment.Repetitive;
@@ -63,6 +96,42 @@ namespace Branelor.CardioFileIO
     {
       InfoRecording info = infoRecordings.Find(r => r.RecordingID == recordingID);
       return info == null ? enRecordingType.Control : info.RecordingType;
+    }
+
+    /// <summary>Write contents to XML writer.</summary>
+    internal void Write(XmlWriter writer)
+    {
+      writer.WriteStartElement(name);
+      writer.WriteElementString("Type", Experiment.ToString());
+      foreach (InfoRecording info in infoRecordings)
+        info.Write(writer);
+      writer.WriteEndElement(); // name
+    }
+
+    /// <summary>Read contents from XML reader placed on the element; the recordings read replace
+    /// all others and are ordered by ID.</summary>
+    internal void Read(XmlReader reader)
+    {
+      if (!reader.IsStartElement(name)) {
+        throw new System.FieldAccessException("Cannot read experiment from settings file.");
+      }
+      infoRecordings.Clear();
+      while (reader.Read()) {
+        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+          break;
+        }
+        if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+          if ("Type" == reader.Name) {
+            Experiment = (enExperiment)Enum.Parse(typeof(enExperiment), reader.ReadString());
+          }
+          else if ("Recording" == reader.Name) {
+            var info = new InfoRecording();
+            info.Read(reader);
+            infoRecordings.Add(info);
+          }
+        }
+      }
+      infoRecordings.Sort((a, b) => a.RecordingID.CompareTo(b.RecordingID));
     }
   }
 }

@@ -92,6 +92,45 @@ namespace Branelor.CardioFileIO
       return TopLeft(ch => ch.RecordData && ch.ProcessData);
     }
 
+
+    /// <summary>Write contents to XML writer.</summary>
+    internal void Write(XmlWriter writer)
+    {
+      writer.WriteStartElement(name);
+      writer.WriteElementString("GridColumns", XmlConvert.ToString(gridColumns));
+      writer.WriteElementString("GridRows", XmlConvert.ToString(gridRows));
+      foreach (int id in ChIDs)
+        channels[id].Write(writer);
+      writer.WriteEndElement(); // name
+    }
+
+    /// <summary>Read contents from XML reader placed on the element; the channels read replace
+    /// all others. No event is raised: SettingsMEA does that once everything is read.</summary>
+    internal void Read(XmlReader reader)
+    {
+      if (!reader.IsStartElement(name)) {
+        throw new System.FieldAccessException("Cannot read MEA from settings file.");
+      }
+      channels.Clear();
+      while (reader.Read()) {
+        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name) {
+          break;
+        }
+        if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement) {
+          if ("GridColumns" == reader.Name) {
+            gridColumns = XmlConvert.ToInt32(reader.ReadString());
+          }
+          else if ("GridRows" == reader.Name) {
+            gridRows = XmlConvert.ToInt32(reader.ReadString());
+          }
+          else if ("Channel" == reader.Name) {
+            var channel = new PropertyChannel();
+            channel.Read(reader);
+            AddChannel(channel);
+          }
+        }
+      }
+    }
     internal void Changed(enValue value)
     {
       LastChangedValue = value;
