@@ -559,7 +559,7 @@ namespace CardioPlots.IOPlot
             }
         }
 
-        protected bool TracesShown
+        protected internal bool TracesShown
         {
             get { return this.tracesVisible; }
             set
