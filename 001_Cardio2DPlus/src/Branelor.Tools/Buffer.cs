@@ -147,12 +147,16 @@ namespace Branelor.Tools
 
     /// <summary>
     /// Stores samples of one channel starting at from (µs). Samples outside the window are
-    /// dropped. Raises EvtUpdateFinished when this completes the buffer.
+    /// dropped, and so are samples of a channel the buffer does not hold. Raises EvtUpdateFinished
+    /// when this completes the buffer.
     /// </summary>
     public void AddData(int chID, long from, int[] samples)
     {
       bool finished;
       lock (sync) {
+        if (!data.ContainsKey(chID)) {
+          return;
+        }
         bool complete = Complete;
         int[] target = data[chID];
         long offset = (from - From) / Tick;
