@@ -75,7 +75,7 @@ namespace CardioPlots.IOPlot
 
         private static readonly Color[] colors = { Color.Blue, Color.Red, Color.Green, Color.DarkOrange, Color.Purple, Color.Teal, Color.Brown, Color.Magenta, Color.Olive, Color.SteelBlue };
         private static readonly string[] xItems = { "1 ms", "10 ms", "50 ms", "100 ms", "500 ms", "1 s", "5 s", "10 s", "30 s", "1 min", "5 min", "10 min" };
-        private static readonly string[] yItems = { "Auto", "± 10 µV", "± 20 µV", "± 50 µV", "± 100 µV", "± 200 µV", "± 500 µV", "± 1000 µV", "± 2000 µV", "± 5000 µV" };
+        internal static readonly string[] yItems = { "Auto", "± 10 µV", "± 20 µV", "± 50 µV", "± 100 µV", "± 200 µV", "± 500 µV", "± 1000 µV", "± 2000 µV", "± 5000 µV" };
 
         private enum enDrag { None, CursorX, Left, Right, Plot, Click }
 
