@@ -6,7 +6,8 @@ namespace Branelor.CardioTools
 {
   /// <summary>Finds the heartbeats (NaPeaks) of one channel in the raw data packets of a recording and
   /// sums the raw data around each beat for the average. Data is buffered across packets; a new
-  /// region of interest starts after Flush.</summary>
+  /// region of interest starts after Flush. A beat is time-stamped at the extreme that
+  /// enHBMinMaxMode searches (MinMax) or at the threshold crossing (Threshold).</summary>
   internal class HBDetector
   {
     private readonly long tick, minRise, maxRise, deadTime, search, pre, post;

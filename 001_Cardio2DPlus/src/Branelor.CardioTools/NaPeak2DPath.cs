@@ -9,7 +9,8 @@ namespace Branelor.CardioTools
   /// electrode of the path and the velocity along it.</summary>
   public class NaPeak2DPath
   {
-    /// <summary>µm between neighbouring electrodes of the grid.</summary>
+    /// <summary>µm between neighbouring electrodes of the grid: the pitch of the 8 × 8 MEA, as no
+    /// setting holds it yet.</summary>
     private const double electrodeDistance = 200;
 
     /// <summary>Equals the NaPeak2D's TimeStamp.</summary>
