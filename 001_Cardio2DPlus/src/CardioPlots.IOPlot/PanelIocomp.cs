@@ -193,12 +193,12 @@ namespace CardioPlots.IOPlot
             this.toolStrip = this.AddToolStrip(DockStyle.Top, true);
             if (this.propRaw != null)
             {
-                ToolStripComboBox comboX = this.AddCombo(xItems, this.propRaw.XSelection, "X span", s =>
+                this.AddCombo(xItems, this.propRaw.XSelection, "X span", s =>
                 {
                     this.propRaw.XSelection = s;
                     this.XSpan = Branelor.Tools.Convert.Time(s);
                 });
-                ToolStripComboBox comboY = this.AddCombo(yItems, this.propRaw.YSelection, "Y range", s =>
+                this.AddCombo(yItems, this.propRaw.YSelection ?? yItems[0], "Y range", s =>
                 {
                     this.propRaw.YSelection = s;
                     this.SetYRange(s);
@@ -272,7 +272,7 @@ namespace CardioPlots.IOPlot
             get { return this.prop.PlotAxisXMin; }
             set
             {
-                this.prop.PlotAxisXMin = this.LimitMinLower && value < 0 ? 0 : value;
+                this.prop.PlotAxisXMin = value;
                 this.Changed();
             }
         }
@@ -312,8 +312,14 @@ namespace CardioPlots.IOPlot
             }
         }
 
-        /// <summary>When true, the X range never starts below 0.</summary>
+        /// <summary>When true, the user cannot move the X range below 0.</summary>
         public bool LimitMinLower { get; set; } = true;
+
+        /// <summary>x, raised to 0 if LimitMinLower.</summary>
+        protected long Limit(long x)
+        {
+            return this.LimitMinLower && x < 0 ? 0 : x;
+        }
 
         public Iocomp.Types.ScaleType XScaleType
         {
@@ -650,7 +656,7 @@ namespace CardioPlots.IOPlot
             {
                 // panned or zoomed with the mouse
                 this.prop.PlotAxisXSpan = Math.Max(1, (long)((x.Max - x.Min) / f));
-                this.XMin = (long)(x.Min / f);
+                this.XMin = this.Limit((long)(x.Min / f));
             }
             if (!this.dirty && this.graph.Width == this.shownWidth)
             {

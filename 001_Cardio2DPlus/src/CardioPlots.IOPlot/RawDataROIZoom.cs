@@ -47,7 +47,7 @@ namespace CardioPlots.IOPlot
             });
             this.AddButton("Go to Cursor", "Centre the view on the cursor", () =>
             {
-                this.XMin = this.propRaw.CursorXTimeStamp - this.XSpan / 2;
+                this.XMin = this.Limit(this.propRaw.CursorXTimeStamp - this.XSpan / 2);
                 this.Raise(enCommand.MoveDisplayToCursorXPosition, 0);
             });
             this.buttonStart = this.AddButton("Start Movie", "Play the interval as a movie", () =>
