@@ -44,13 +44,13 @@ namespace Cardio2DPlus.Tests
             return (int)p.graph.GraphPane.Chart.Rect.Top + 20;
         }
 
-        /// <summary>Presses the left button at (x0, y), moves to (x1, y1) and releases there.</summary>
-        private static void Drag(System.Windows.Forms.Control c, int x0, int x1, int y, int y1 = -1)
+        /// <summary>Presses the button at (x0, y), moves to (x1, y1) and releases there.</summary>
+        private static void Drag(System.Windows.Forms.Control c, int x0, int x1, int y, int y1 = -1, MouseButtons button = MouseButtons.Left)
         {
             y1 = y1 < 0 ? y : y1;
             foreach ((string name, int x, int yy) in new[] { ("OnMouseDown", x0, y), ("OnMouseMove", (x0 + x1) / 2, (y + y1) / 2), ("OnMouseMove", x1, y1), ("OnMouseUp", x1, y1) })
             {
-                c.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, yy, 0) });
+                c.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { new MouseEventArgs(button, 1, x, yy, 0) });
             }
         }
 
@@ -238,6 +238,14 @@ namespace Cardio2DPlus.Tests
             Drag(grid, grid.Width * 3 / 4, grid.Width * 3 / 4, grid.Height / 4);
             mea.ShowChannelDataChID = -1;
             Assert.Equal(new[] { 11 }, shown);
+            // the right-click menu switches processing off and moves the electrode to a new cluster
+            List<(int, bool, int)> selected = new List<(int, bool, int)>();
+            mea.EvtSelectChannel += (s, e) => selected.Add((e.ChID, e.Selected, e.Cluster));
+            Drag(grid, grid.Width / 4, grid.Width / 4, grid.Height / 4, -1, MouseButtons.Right);
+            ContextMenuStrip menu = (ContextMenuStrip)typeof(PanelMEAControl).GetField("menu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mea);
+            menu.Items[0].PerformClick();
+            ((ToolStripMenuItem)menu.Items[1]).DropDownItems.Cast<ToolStripItem>().Last().PerformClick();
+            Assert.Equal(new[] { (11, false, 0), (11, false, 1) }, selected);
 
             PanelRawData raw = Show(new PanelRawData(new PropertyPanelRawData()) { MultibleSelection = true });
             raw.SetGridLayout(2, 1);

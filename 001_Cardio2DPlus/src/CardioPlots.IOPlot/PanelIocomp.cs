@@ -165,7 +165,6 @@ namespace CardioPlots.IOPlot
             this.Padding = prop.ViewPadding;
             this.graph = new Graph(this);
             this.graph.Dock = DockStyle.Fill;
-            this.graph.IsEnableHZoom = false;
             this.graph.IsEnableVZoom = false;
             this.graph.IsEnableVPan = false;
             this.graph.IsShowContextMenu = false;
@@ -801,7 +800,7 @@ namespace CardioPlots.IOPlot
             {
                 bool onCursor = this.BRANELORCursorEnabled && ((this.showCursorX && this.Near(this.propRaw.CursorXTimeStamp, e.X)) || (this.showCursorXInterval && (this.Near(this.propRaw.CursorXIntervalTimeStamp1, e.X) || this.Near(this.propRaw.CursorXIntervalTimeStamp2, e.X))));
                 this.graph.Cursor = onCursor ? Cursors.SizeWE : Cursors.Default;
-                return false;
+                return onCursor;
             }
             this.dragX = this.ToX(e.X);
             long x = (long)Math.Round(this.dragX);

@@ -52,6 +52,7 @@ namespace CardioPlots.MEA
         private readonly GridView grid = new GridView();
         private readonly Dictionary<int, Channel> channels = new Dictionary<int, Channel>();
         private int shown = -1;
+        private readonly ContextMenuStrip menu = new ContextMenuStrip();
 
         public PanelMEAControl(PropertyPanelMEAControl prop)
         {
@@ -121,7 +122,7 @@ namespace CardioPlots.MEA
             }
             else if (e.Button == MouseButtons.Right)
             {
-                ContextMenuStrip menu = new ContextMenuStrip();
+                this.menu.Items.Clear();
                 ToolStripMenuItem process = new ToolStripMenuItem("Process Data", null, (s, a) => this.Select(id, !channel.Process, channel.Cluster));
                 process.Checked = channel.Process;
                 ToolStripMenuItem cluster = new ToolStripMenuItem("Cluster");
@@ -133,9 +134,9 @@ namespace CardioPlots.MEA
                     item.Checked = c == channel.Cluster;
                     cluster.DropDownItems.Add(item);
                 }
-                menu.Items.Add(process);
-                menu.Items.Add(cluster);
-                menu.Show(this.grid, e.Location);
+                this.menu.Items.Add(process);
+                this.menu.Items.Add(cluster);
+                this.menu.Show(this.grid, e.Location);
             }
         }
 
