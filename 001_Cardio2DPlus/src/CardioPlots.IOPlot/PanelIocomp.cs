@@ -150,7 +150,6 @@ namespace CardioPlots.IOPlot
         private Iocomp.Types.ScaleType xScaleType = Iocomp.Types.ScaleType.Linear;
         private double xDesiredAutoIncrement = 0;
         private enDrag drag = enDrag.None;
-        private double dragX;
         private Point downAt;
         private bool quiet = false;
 
@@ -790,7 +789,6 @@ namespace CardioPlots.IOPlot
             {
                 this.drag = enDrag.Plot;
             }
-            this.dragX = this.ToX(e.X);
             return true;
         }
 
@@ -802,8 +800,8 @@ namespace CardioPlots.IOPlot
                 this.graph.Cursor = onCursor ? Cursors.SizeWE : Cursors.Default;
                 return onCursor;
             }
-            this.dragX = this.ToX(e.X);
-            long x = (long)Math.Round(this.dragX);
+            double dragX = this.ToX(e.X);
+            long x = (long)Math.Round(dragX);
             switch (this.drag)
             {
                 case enDrag.CursorX:
@@ -816,7 +814,7 @@ namespace CardioPlots.IOPlot
                     this.propRaw.CursorXIntervalTimeStamp2 = Math.Max(x, this.propRaw.CursorXIntervalTimeStamp1);
                     break;
                 case enDrag.Plot:
-                    this.OnPlotDrag(this.dragX);
+                    this.OnPlotDrag(dragX);
                     break;
             }
             this.graph.Invalidate();

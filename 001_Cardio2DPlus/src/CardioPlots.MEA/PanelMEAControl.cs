@@ -49,6 +49,7 @@ namespace CardioPlots.MEA
         }
 
         private static readonly Color[] clusterColors = { Color.LightGreen, Color.LightSkyBlue, Color.Khaki, Color.LightPink, Color.Plum, Color.PeachPuff, Color.Aquamarine, Color.Wheat };
+        private static readonly StringFormat center = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
         private readonly GridView grid = new GridView();
         private readonly Dictionary<int, Channel> channels = new Dictionary<int, Channel>();
         private int shown = -1;
@@ -150,7 +151,6 @@ namespace CardioPlots.MEA
 
         private void PaintGrid(Graphics g)
         {
-            StringFormat center = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
             foreach (KeyValuePair<int, Channel> c in this.channels)
             {
                 RectangleF r = this.CellOf(c.Value);
