@@ -224,7 +224,7 @@ namespace IxvoVex {
         }
 
         /// <summary>The colour of fraction f (0..1) of a colour scale; Custom is drawn as Jet.</summary>
-        public static Color ScaleColor(enMapColor mapColor, double f) {
+        private static Color ScaleColor(enMapColor mapColor, double f) {
             Func<double, int> c = v => (int)Math.Round(255 * Math.Min(Math.Max(v, 0), 1));
             switch (mapColor) {
                 case enMapColor.Off:
