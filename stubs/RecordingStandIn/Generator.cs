@@ -23,8 +23,9 @@ namespace RecordingStandIn
         private const double pitch = 200;
         /// <summary>amplitude of the Na spike in µV</summary>
         private const double naAmplitude = 600;
-        /// <summary>width (sigma) of the Na spike in µs</summary>
-        private const double naWidth = 250;
+        /// <summary>width (sigma) of the Na spike in µs: its downstroke takes about 0.3 ms, and
+        /// the overshoot peaks 0.4 ms after it, well within the default 1 ms maximum rise time</summary>
+        private const double naWidth = 100;
         /// <summary>amplitude of the T wave in µV</summary>
         private const double tAmplitude = 60;
         /// <summary>width (sigma) of the T wave in µs</summary>
@@ -198,6 +199,7 @@ namespace RecordingStandIn
             settings.DataSource.ConversionFactor = conversionFactor;
             settings.MEA.GridColumns = options.Columns;
             settings.MEA.GridRows = options.Rows;
+            settings.MEA.ElectrodeDistance = pitch;
             settings.MEA.Channels.Clear();
             foreach (PropertyChannel ch in channels)
             {

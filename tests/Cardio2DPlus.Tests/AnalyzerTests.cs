@@ -6,6 +6,7 @@ using Branelor.CardioFileIO;
 using Branelor.CardioTools;
 using Branelor.DataStream;
 using CardioInstruments;
+using RecordingStandIn;
 using Xunit;
 
 namespace Cardio2DPlus.Tests
@@ -81,15 +82,15 @@ namespace Cardio2DPlus.Tests
             analyzer.Finish();
         }
 
+        /// <summary>What the stand-in run does not reach: two regions with a gap, beats straddling packets,
+        /// the spike's maximum, interpolated latencies and averaging windows that must fit their region.</summary>
         [Fact]
-        public void BeatsLatenciesPathsAveragesAndQTAreFound()
+        public void RegionsPacketsMaximaInterpolationAndAveragingWindows()
         {
             SettingsMEA settings = Settings();
             Analyzer analyzer = new Analyzer(settings);
-            int naPeaks = 0, averages = 0, paths = 0;
-            analyzer.EvtNaPeak += (s, e) => naPeaks++;
+            int averages = 0;
             analyzer.EvtHBAverage += (s, e) => averages++;
-            analyzer.EvtPath += (s, e) => paths++;
             Analyze(analyzer, settings, 0);
 
             List<int> chIDs = Channels(settings);
@@ -98,18 +99,12 @@ namespace Cardio2DPlus.Tests
             NaPeak first = analyzer.Results.GetNaPeaks(0, chIDs[0])[0];
             Assert.Equal(99600, first.MaximumTimeStamp);
             Assert.InRange(first.MaximumAmplitude - first.MinimumAmplitude, 4940, 5060);
-            Assert.Equal(32, naPeaks);
 
-            List<NaPeak2D> naPeaks2D = analyzer.Results.GetNaPeaks2D(0);
-            Assert.Equal(beats, naPeaks2D.Select(n => n.TimeStamp));
-            Assert.Equal(new long[] { 0, 1000, 2000, 3000 }, chIDs.Select(ch => naPeaks2D[3].Latencies[ch]));
             // Column 5 of the same row lies beyond column 4, so it gets nearly its latency.
+            NaPeak2D naPeak2D = analyzer.Results.GetNaPeaks2D(0)[3];
             int col5 = settings.MEA.Channels.Values.First(ch => ch.DisplayGridColumn == 5 && ch.DisplayGridRow == 1).ID;
-            Assert.InRange(naPeaks2D[3].InterpolatedLatencies[col5], 2000, 3000);
-            Assert.Equal(56, naPeaks2D[3].InterpolatedLatencies.Count);
-            NaPeak2DPath path = new NaPeak2DPath(naPeaks2D[3], enPropagationPath.OnePerElectrode, null, settings.MEA);
-            Assert.Equal(3000, path.Complete.Latency);
-            Assert.Equal(8, paths);
+            Assert.InRange(naPeak2D.InterpolatedLatencies[col5], 2000, 3000);
+            Assert.Equal(56, naPeak2D.InterpolatedLatencies.Count);
 
             // Windows of -50..500 ms that fit a region: 4 in the first, 2 in the second.
             Results.Average average = analyzer.Results.GetAverage(0, chIDs[2]);
@@ -117,7 +112,61 @@ namespace Cardio2DPlus.Tests
             Assert.Equal(5501, average.Mean.Length);
             Assert.InRange(average.Mean[500], -4030, -3970);
             Assert.Equal(4, averages);
-            Assert.InRange(analyzer.Results.GetQTFromAverage(0, chIDs[2]).TTimeStamp, qt - 1000, qt + 1000);
+        }
+
+        /// <summary>A 4 × 4 stand-in recording, 3 s at 60 beats/min paced at grid 0,0 with 0.2 m/s, without
+        /// and with compound, opened and re-analysed through MainForm's Control with the default parameters.</summary>
+        [Fact]
+        public void AStandInRecordingReAnalysedThroughControlGivesItsRateLatenciesAndQT()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            try
+            {
+                string file = Generator.Write(folder, new Generator.Options
+                {
+                    Columns = 4, Rows = 4, Duration = 3000000,
+                    Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 100000) }
+                });
+                using (MainForm form = new MainForm())
+                {
+                    Control control = (Control)typeof(MainForm).GetField("control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+                    // made by the installer (the README's start command here); opening a file writes the application settings there
+                    Directory.CreateDirectory(control.SettingsPath);
+                    form.Show();
+                    control.OpenRawDataFile(file);
+                    // Their modal warnings would stop the replay; a missed beat fails below instead.
+                    control.Analyzer.SendEvtError(Analyzer.enError.NoHeartbeats, false);
+                    control.Analyzer.SendEvtError(Analyzer.enError.NoTWave, false);
+                    control.Command(Control.enTask.ReAnalyze, Control.enCommand.Start);
+                    var watch = System.Diagnostics.Stopwatch.StartNew();
+                    while (control.GetTaskState(Control.enTask.ReAnalyze) != Control.enTaskState.Finished && watch.ElapsedMilliseconds < 60000)
+                        System.Windows.Forms.Application.DoEvents();
+                    Assert.Equal(Control.enTaskState.Finished, control.GetTaskState(Control.enTask.ReAnalyze));
+
+                    ResultsIO results = control.Analyzer.Results;
+                    PropertyMEA mea = control.Settings.MEA;
+                    // 1 ms per electrode distance from the pacemaker, at the nearest sample
+                    Func<int, long> delay = ch => 100 * (long)Math.Round(Math.Sqrt(Math.Pow(mea.Channels[ch].DisplayGridColumn, 2) + Math.Pow(mea.Channels[ch].DisplayGridRow, 2)) * 10);
+                    Assert.Equal(new List<int> { 0, 1 }, results.GetRecordingIDs());
+                    foreach (int recordingID in new[] { 0, 1 })
+                        foreach (int ch in mea.ProcessDataChIDs)
+                            Assert.Equal(new[] { 500000, 1500000, 2500000 }.Select(t => t + delay(ch)), results.GetNaPeaks(recordingID, ch).Select(p => p.TimeStamp));
+                    NaPeak2D beat = results.GetNaPeaks2D(1)[1];
+                    Assert.Equal(1501000, beat.TimeStamp);
+                    Assert.Equal(mea.ProcessDataChIDs.Select(ch => delay(ch) - 1000), mea.ProcessDataChIDs.Select(ch => beat.Latencies[ch]));
+                    // Along grid row 0 from column 1 to 2: one electrode distance in 1 ms.
+                    List<int> row0 = new[] { 1, 2 }.Select(col => mea.Channels.Values.First(c => c.DisplayGridColumn == col && c.DisplayGridRow == 0).ID).ToList();
+                    Assert.Equal(0.2, new NaPeak2DPath(beat, enPropagationPath.Complete, row0, mea).Complete.Velocity, 6);
+                    // 300 ms without compound, 409 ms with 100 nM; the T peak of an average of two noisy beats within 5 ms
+                    foreach (int recordingID in new[] { 0, 1 })
+                        foreach (int ch in mea.ProcessDataChIDs)
+                            Assert.InRange(results.GetQTFromAverage(recordingID, ch).TTimeStamp, Generator.QT(recordingID * 100000) - 5000, Generator.QT(recordingID * 100000) + 5000);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
@@ -148,6 +197,7 @@ namespace Cardio2DPlus.Tests
             {
                 SettingsMEA settings = Settings();
                 settings.GUID = Guid.NewGuid();
+                settings.MEA.ElectrodeDistance = 100;
                 Analyzer analyzer = new Analyzer(settings);
                 Analyze(analyzer, settings, 0);
                 int ch = Channels(settings)[1];
@@ -162,6 +212,7 @@ namespace Cardio2DPlus.Tests
                 read.Results.Read(file);
                 Assert.Equal(settings.GUID, readSettings.GUID);
                 Assert.Equal("-200 µV", readSettings.Analyze.GetRecording(0).DetectFixedThresholdAS);
+                Assert.Equal(100, readSettings.MEA.ElectrodeDistance);
                 Assert.Equal(new List<int> { 0 }, read.Results.GetRecordingIDs());
                 Assert.Equal(analyzer.Results.GetNaPeaks(0, ch).Select(p => p.MaxSlope), read.Results.GetNaPeaks(0, ch).Select(p => p.MaxSlope));
                 Assert.Equal(analyzer.Results.GetNaPeaks(0, ch).Select(p => p.MinimumTimeStamp), read.Results.GetNaPeaks(0, ch).Select(p => p.MinimumTimeStamp));

@@ -36,6 +36,9 @@ namespace Branelor.CardioFileIO
       set { gridRows = value; Changed(enValue.NumberOfRows); }
     }
 
+    /// <summary>µm between neighbouring electrodes of the grid (the pitch); velocities are reckoned with it.</summary>
+    public double ElectrodeDistance { get; set; } = 200;
+
     private Dictionary<int, PropertyChannel> channels = new Dictionary<int, PropertyChannel>();
     /// <summary>Every channel by its ID.</summary>
     public Dictionary<int, PropertyChannel> Channels { get { return channels; } }
@@ -99,6 +102,7 @@ namespace Branelor.CardioFileIO
       writer.WriteStartElement(name);
       writer.WriteElementString("GridColumns", XmlConvert.ToString(gridColumns));
       writer.WriteElementString("GridRows", XmlConvert.ToString(gridRows));
+      writer.WriteElementString("ElectrodeDistance", XmlConvert.ToString(ElectrodeDistance));
       foreach (int id in ChIDs)
         channels[id].Write(writer);
       writer.WriteEndElement(); // name
@@ -122,6 +126,9 @@ namespace Branelor.CardioFileIO
           }
           else if ("GridRows" == reader.Name) {
             gridRows = XmlConvert.ToInt32(reader.ReadString());
+          }
+          else if ("ElectrodeDistance" == reader.Name) {
+            ElectrodeDistance = XmlConvert.ToDouble(reader.ReadString());
           }
           else if ("Channel" == reader.Name) {
             var channel = new PropertyChannel();

@@ -9,10 +9,6 @@ namespace Branelor.CardioTools
   /// electrode of the path and the velocity along it.</summary>
   public class NaPeak2DPath
   {
-    /// <summary>µm between neighbouring electrodes of the grid: the pitch of the 8 × 8 MEA, as no
-    /// setting holds it yet.</summary>
-    private const double electrodeDistance = 200;
-
     /// <summary>Equals the NaPeak2D's TimeStamp.</summary>
     public long TimeStamp { get; }
     /// <summary>The whole path.</summary>
@@ -43,12 +39,12 @@ namespace Branelor.CardioTools
       }
       FirstChID = ids.First();
       LastChID = ids.Last();
-      // µm per µs is m/s.
+      // µm (mea.ElectrodeDistance between neighbours) per µs is m/s.
       double distance = 0;
       for (int i = 1; i < ids.Count; i++)
       {
         PropertyChannel a = mea.Channels[ids[i - 1]], b = mea.Channels[ids[i]];
-        distance += electrodeDistance * Math.Sqrt(Math.Pow(a.DisplayGridColumn - b.DisplayGridColumn, 2) + Math.Pow(a.DisplayGridRow - b.DisplayGridRow, 2));
+        distance += mea.ElectrodeDistance * Math.Sqrt(Math.Pow(a.DisplayGridColumn - b.DisplayGridColumn, 2) + Math.Pow(a.DisplayGridRow - b.DisplayGridRow, 2));
       }
       long time = latency(LastChID).Value - latency(FirstChID).Value;
       Complete = new Segment(time, time == 0 || distance == 0 ? double.NaN : distance / Math.Abs(time));
