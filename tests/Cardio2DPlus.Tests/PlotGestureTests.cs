@@ -105,6 +105,13 @@ namespace Cardio2DPlus.Tests
         }
 
         [Fact]
+        public void TheYSelectionIsInMicrovoltsOfRawTimesTheFactorInNanovolts()
+        {
+            RawDataAverage plot = new RawDataAverage(new PropertyPlotRawData { YSelection = "± 100 µV" });
+            Assert.Equal((-100000.0, 200000.0), (plot.YMin, plot.YSpan));
+        }
+
+        [Fact]
         public void DraggingTheDetectionCursorRaisesItsTimeAndChannel()
         {
             RawDataWithDetection plot = Show(new RawDataWithDetection(new PropertyPlotRawData()));
@@ -295,7 +302,6 @@ namespace Cardio2DPlus.Tests
         public void UnitIsShownAndStrippedWhenTyped()
         {
             NumericUpDownUnit upDown = new NumericUpDownUnit { Maximum = 1000, Unit = "ms" };
-            Show(upDown);
             upDown.Text = "75 ms";
             typeof(NumericUpDownUnit).GetMethod("ValidateEditText", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(upDown, null);
             Assert.Equal(75, upDown.Value);

@@ -156,6 +156,8 @@ namespace CardioPlots.IOPlot
         /// <summary>Show the draggable X cursor and the X interval cursor.</summary>
         protected bool showCursorX = false, showCursorXInterval = false;
         protected Color cursorXColor = Color.Red;
+        /// <summary>Draws every trace as dots without lines.</summary>
+        protected bool dots = false;
 
         protected PanelIocomp(PropertyPlot prop)
         {
@@ -180,6 +182,7 @@ namespace CardioPlots.IOPlot
                 axis.Title.FontSpec.Size = 9;
                 axis.Scale.FontSpec.Size = 8;
                 axis.MajorGrid.IsVisible = true;
+                axis.Scale.MagAuto = false;
             }
             this.pane.Margin.Left = prop.PlotPadding.Left;
             this.pane.Margin.Right = prop.PlotPadding.Right;
@@ -253,9 +256,18 @@ namespace CardioPlots.IOPlot
             this.quiet = false;
         }
 
+        /// <summary>
+        /// Half the range of a Y selection such as "± 100 µV" in shown units: raw × ConversionFactor
+        /// is nV, so 100000; "Auto" gives 0.
+        /// </summary>
+        internal static long HalfRange(string selection)
+        {
+            return Branelor.Tools.Convert.Time(selection ?? "") * 1000;
+        }
+
         private void SetYRange(string selection)
         {
-            long half = Branelor.Tools.Convert.Time(selection ?? "");
+            long half = HalfRange(selection);
             this.yFixed = half > 0;
             this.yMin = -half;
             this.ySpan = 2 * half;
@@ -446,10 +458,10 @@ namespace CardioPlots.IOPlot
             Color color = colors[this.pane.CurveList.Count % colors.Length];
             Trace trace = new Trace();
             trace.Name = name;
-            trace.Curve = this.pane.AddCurve(name, new PointPairList(), color, symbols ? SymbolType.Circle : SymbolType.None);
+            trace.Curve = this.pane.AddCurve(name, new PointPairList(), color, symbols || this.dots ? SymbolType.Circle : SymbolType.None);
             trace.Curve.Symbol.Size = 4;
             trace.Curve.Symbol.Fill = new Fill(color);
-            trace.Curve.Line.IsVisible = !pointsOnly;
+            trace.Curve.Line.IsVisible = !pointsOnly && !this.dots;
             trace.Curve.IsVisible = this.tracesVisible;
             this.traces[id] = trace;
             this.Changed();

@@ -31,6 +31,7 @@ namespace CardioPlots.IOPlot
 
         public RawDataNaPeaks(PropertyPlotRawData prop) : base(prop)
         {
+            this.dots = true;
             this.AddButton("Previous", "Previous event", () => this.Raise(enCommand.Previous));
             this.buttonStartStop = this.AddButton("Play", "Play or pause the events", () =>
             {

@@ -58,7 +58,7 @@ namespace CardioPlots.MEA
             comboY.SelectedIndex = 0;
             comboY.SelectedIndexChanged += (s, e) =>
             {
-                this.yHalfRange = Branelor.Tools.Convert.Time(comboY.SelectedItem.ToString());
+                this.yHalfRange = PanelIocomp.HalfRange(comboY.SelectedItem.ToString());
                 this.grid.Invalidate();
             };
             this.AddToolStripItem(this.AddToolStrip(DockStyle.Top, prop.ShowYAxisControl), comboY, defaultComboboxSize);
