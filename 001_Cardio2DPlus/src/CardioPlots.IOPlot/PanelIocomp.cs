@@ -192,23 +192,23 @@ namespace CardioPlots.IOPlot
             this.PlotAxisYLabel = prop.PlotAxisYLabel;
             this.Controls.Add(this.graph);
             this.toolStrip = this.AddToolStrip(DockStyle.Top, true);
-            if (this.propRaw != null)
+            if (this.propRaw != null && this.propRaw.XSelection != null)
             {
                 this.AddCombo(xItems, this.propRaw.XSelection, "X span", s =>
                 {
                     this.propRaw.XSelection = s;
                     this.XSpan = Branelor.Tools.Convert.Time(s);
                 });
+                this.XSpan = Branelor.Tools.Convert.Time(this.propRaw.XSelection);
+            }
+            if (this.propRaw != null)
+            {
                 this.AddCombo(yItems, this.propRaw.YSelection ?? yItems[0], "Y range", s =>
                 {
                     this.propRaw.YSelection = s;
                     this.SetYRange(s);
                 });
                 this.SetYRange(this.propRaw.YSelection);
-                if (this.propRaw.XSelection != null)
-                {
-                    this.XSpan = Branelor.Tools.Convert.Time(this.propRaw.XSelection);
-                }
             }
             this.AddButton("Fit Y", "Zoom Y to the data", () => this.ZoomToFitY());
         }
