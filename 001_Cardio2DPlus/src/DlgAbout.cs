@@ -15,11 +15,11 @@ namespace Cardio2DPlus
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.StartPosition = FormStartPosition.CenterParent;
-            this.ClientSize = new Size(360, 170);
+            this.ClientSize = new Size(360, 190);
 
             Label label = new Label();
             label.Location = new Point(12, 12);
-            label.Size = new Size(336, 110);
+            label.Size = new Size(336, 130);
             label.Text = control.AssemblyProduct + "\r\n"
                 + "Version " + control.AssemblyVersion + "\r\n\r\n"
                 + control.AssemblyDescription + "\r\n\r\n"
@@ -29,7 +29,7 @@ namespace Cardio2DPlus
             Button buttonOK = new Button();
             buttonOK.Text = "OK";
             buttonOK.DialogResult = DialogResult.OK;
-            buttonOK.Location = new Point(273, 135);
+            buttonOK.Location = new Point(273, 155);
 
             this.Controls.Add(label);
             this.Controls.Add(buttonOK);

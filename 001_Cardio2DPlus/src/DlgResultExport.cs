@@ -362,7 +362,7 @@ namespace Cardio2DPlus {
         private string GetComboBoxEntryFromRecordingID(Int32 recordingID) {
             string entry = "Recording " + recordingID.ToString();
             if (this.control.Settings.Experiment.Experiment == enExperiment.ExperimentDoseResponse)
-                entry += ": " + Branelor.Tools.Convert.Dose(this.control.Settings.Experiment.InfoRecordings[0].Dose);
+                entry += ": " + Branelor.Tools.Convert.Dose(this.control.Settings.Experiment.InfoRecordings[recordingID].Dose);
             else
                 entry += " (no dose specified)";
 

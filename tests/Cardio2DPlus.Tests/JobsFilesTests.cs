@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Branelor.CardioFileIO;
+using CardioInstruments;
+using RecordingStandIn;
+using Xunit;
+
+namespace Cardio2DPlus.Tests
+{
+    /// <summary>The file jobs of the main window: open, refuse, save with backups, reopen, export, About.</summary>
+    public class JobsFilesTests
+    {
+        private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
+
+        /// <summary>A 4 × 4 stand-in experiment, 3 s without compound and 3 s with 1 nM, in a new folder.</summary>
+        private static string Sample(out string folder)
+        {
+            folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            return Generator.Write(folder, new Generator.Options
+            {
+                Columns = 4, Rows = 4, Duration = 3000000,
+                Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }
+            });
+        }
+
+        /// <summary>Shows the main window, as Program does, and opens the raw data file through its Control.</summary>
+        private static Control Open(MainForm form, string file)
+        {
+            Control control = Field<Control>(form, "control");
+            // made by the installer (the README's start command here)
+            Directory.CreateDirectory(control.SettingsPath);
+            form.Show();
+            control.OpenRawDataFile(file);
+            return control;
+        }
+
+        private static void Analyze(Control control)
+        {
+            control.Analyzer.SendEvtError(Analyzer.enError.NoHeartbeats, false);
+            control.Analyzer.SendEvtError(Analyzer.enError.NoTWave, false);
+            control.Command(Control.enTask.ReAnalyze, Control.enCommand.Start);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (control.GetTaskState(Control.enTask.ReAnalyze) != Control.enTaskState.Finished && watch.ElapsedMilliseconds < 60000)
+                Application.DoEvents();
+            Assert.Equal(Control.enTaskState.Finished, control.GetTaskState(Control.enTask.ReAnalyze));
+        }
+
+        /// <summary>Runs open, which shows a modal dialog titled caption; a timer hands that dialog to answer.</summary>
+        private static void Answer(string caption, Action<Form> answer, Action open)
+        {
+            Form shown = null;
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption && f.Visible);
+                    if (shown != null)
+                    {
+                        timer.Stop();
+                        answer(shown);
+                    }
+                };
+                timer.Start();
+                open();
+            }
+            Assert.NotNull(shown);
+        }
+
+        /// <summary>Jobs 1 and 2: the five tabs, the settings tree and the recording list fill; a settings
+        /// file with another GUID is refused with its message and the loaded settings stay.</summary>
+        [Fact]
+        public void TheMainWindowOpensARecordingAndRefusesASettingsFileOfAnotherGUID()
+        {
+            string file = Sample(out string folder);
+            try
+            {
+                using (MainForm form = new MainForm())
+                {
+                    Control control = Open(form, file);
+                    Assert.Equal(new[] { "Field Potential", "ROE Selection", "Heartbeat", "HB Averager", "QT Analysis" },
+                        Field<TabControl>(form, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text));
+                    Assert.Equal("Cardio2D-Settings", Field<TreeView>(form, "treeViewSettings").Nodes[0].Text);
+                    Assert.Equal(2, Field<ListView>(Field<PanelRecordingControlWithTable>(form, "panelRecordingControl"), "listViewRecordings").Items.Count);
+                    Guid guid = control.Settings.GUID;
+
+                    string other = Path.Combine(folder, "Other." + RawDataFile.Extension);
+                    File.Copy(file, other);
+                    string settings = File.ReadAllText(Path.ChangeExtension(file, SettingsFile.Extension));
+                    File.WriteAllText(Path.ChangeExtension(other, SettingsFile.Extension), settings.Replace(guid.ToString(), Guid.NewGuid().ToString()));
+                    Answer("Wrong File ID", f => f.Close(), () => control.OpenRawDataFile(other));
+                    Assert.Equal(file, control.RawDataFileName);
+                    Assert.Equal(guid, control.Settings.GUID);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>Job 9: File > Save Result File backs the earlier pair of files up as __backup1, __backup2;
+        /// reopening the raw data file with its results beside it loads both.</summary>
+        [Fact]
+        public void SavingBacksUpEarlierResultsAndReopeningTheRawDataFileLoadsThem()
+        {
+            string file = Sample(out string folder);
+            try
+            {
+                using (MainForm form = new MainForm())
+                {
+                    Control control = Open(form, file);
+                    Analyze(control);
+                    MethodInfo save = typeof(MainForm).GetMethod("MenuFileSaveResultFileClick", any);
+                    for (int i = 0; i < 3; i++)
+                        save.Invoke(form, new object[] { null, EventArgs.Empty });
+                    Assert.Equal(new[] { "Sample.c2a", "Sample.c2d", "Sample.c2r", "Sample.c2s", "Sample__backup1.c2a", "Sample__backup1.c2r", "Sample__backup2.c2a", "Sample__backup2.c2r" },
+                        Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+
+                    int ch = control.Settings.MEA.ProcessDataChIDs[3];
+                    List<long> peaks = control.Analyzer.Results.GetNaPeaks(1, ch).Select(p => p.TimeStamp).ToList();
+                    long qt = control.Analyzer.Results.GetQTFromAverage(1, ch).TTimeStamp;
+                    control.Analyzer.Reset();
+                    control.OpenRawDataFile(file);
+                    Assert.Equal(Path.ChangeExtension(file, ResultsFile.Extension), control.ResultFileName);
+                    Assert.Equal(file, control.RawDataFileName);
+                    Assert.Equal(new List<int> { 0, 1 }, control.Analyzer.Results.GetRecordingIDs());
+                    Assert.Equal(peaks, control.Analyzer.Results.GetNaPeaks(1, ch).Select(p => p.TimeStamp));
+                    Assert.Equal(qt, control.Analyzer.Results.GetQTFromAverage(1, ch).TTimeStamp);
+                    Assert.Equal(3, control.Analyzer.GetNaPeak2DCount(1));
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>Job 10: the export dialog names each recording with its own dose, and each of its five
+        /// buttons writes its CSV file under the name it proposes.</summary>
+        [Fact]
+        public void TheExportDialogNamesTheDosesAndWritesItsFiveFiles()
+        {
+            string file = Sample(out string folder);
+            try
+            {
+                using (MainForm form = new MainForm())
+                {
+                    Control control = Open(form, file);
+                    Analyze(control);
+                    int ch = control.Settings.MEA.ProcessDataChIDs[0];
+                    using (DlgResultExport dlg = new DlgResultExport(control, 1, ch))
+                    {
+                        dlg.Show();
+                        ComboBox recordings = Field<ComboBox>(dlg, "comboBoxRecording");
+                        Assert.Equal(new object[] { "Recording 0: 0 pM", "Recording 1: 1 nM" }, recordings.Items.Cast<object>());
+                        Assert.Equal("Recording 1: 1 nM", recordings.SelectedItem);
+                        Field<SaveFileDialog>(dlg, "dlgSaveFile").InitialDirectory = folder;
+                        string name = control.Settings.MEA.Channels[ch].Name;
+                        var exports = new[]
+                        {
+                            ("buttonExportHBSingle", "Export Heartbeat Data", "Sample_Rec1_El" + name + "_Heartbeats.csv", 3),
+                            ("buttonExportHB2DData", "Export 2D Heartbeat Data", "Sample_Rec1_Heartbeats2D.csv", 3),
+                            ("buttonExportAverage", "Export Averaged Heartbeat Intervals", "Sample_Rec1_El" + name + "_AveragedHearbeat.csv", 5501),
+                            ("buttonExportDoseResponse", "Export Dose-Response Data", "Sample_El" + name + "_DoseResponse.csv", 2),
+                            ("buttonExportDoseResponse2D", "Export 2D Dose-Response Data", "Sample_DoseResponse2D.csv", 2),
+                        };
+                        for (int tab = 0; tab < exports.Length; tab++)
+                        {
+                            var (button, title, csv, rows) = exports[tab];
+                            Field<TabControl>(dlg, "tabControlSelectCategory").SelectedIndex = tab;
+                            Answer(title, f => f.Controls.Cast<System.Windows.Forms.Control>().OfType<Button>().First(b => b.Text == "Save").PerformClick(),
+                                () => Field<Button>(dlg, button).PerformClick());
+                            Assert.Equal(rows + 1, File.ReadAllLines(Path.Combine(folder, csv)).Length);
+                        }
+                        Assert.StartsWith("1,1000,", File.ReadAllLines(Path.Combine(folder, "Sample_DoseResponse2D.csv"))[2]);
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>Job 11: Help > About shows the assembly's product, version, description, copyright and
+        /// company, all within its label.</summary>
+        [Fact]
+        public void AboutShowsTheAssemblyInformationInFull()
+        {
+            using (MainForm form = new MainForm())
+            using (DlgAbout about = new DlgAbout(Field<Control>(form, "control")))
+            {
+                Label label = about.Controls.OfType<Label>().Single();
+                Assert.Equal("Cardio2D+\r\nVersion 5.0.0.0\r\n\r\nOffline analysis of cardiac recordings from micro-electrode arrays.\r\n\r\nCopyright © ZenraDex 2026\r\nZenraDex", label.Text);
+                about.Show();
+                Assert.InRange(TextRenderer.MeasureText(label.Text, label.Font, label.Size, TextFormatFlags.WordBreak).Height, 1, label.Height);
+            }
+        }
+    }
+}
