@@ -3110,7 +3110,7 @@ namespace Cardio2DPlus
                 // With no result file yet, the name is the raw data file name with the results
                 // extension.
                 filePath = control.RawDataFileName;
-                filePath = filePath.Replace(Branelor.CardioFileIO.RawDataFile.Extension, Branelor.CardioFileIO.ResultsFile.Extension);
+                filePath = filePath.Remove(filePath.LastIndexOf(Branelor.CardioFileIO.RawDataFile.Extension)) + Branelor.CardioFileIO.ResultsFile.Extension;
                 mainFile = filePath;
             }
 
@@ -3118,7 +3118,7 @@ namespace Cardio2DPlus
             int backupNo = 1;
             while (System.IO.File.Exists(filePath))
             {
-                if (filePath.Contains("_backup"))
+                if (filePath.Contains("__backup" + backupNo.ToString()))
                 {
                     // Backups are named by inserting __backupN before .c2r. results.c2r leads to
                     // results__backup1.c2r; if that exists, the number is raised to __backup2, and

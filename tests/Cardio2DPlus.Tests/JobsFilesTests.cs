@@ -18,10 +18,11 @@ namespace Cardio2DPlus.Tests
 
         private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
 
-        /// <summary>A 4 × 4 stand-in experiment, 3 s without compound and 3 s with 1 nM, in a new folder.</summary>
+        /// <summary>A 4 × 4 stand-in experiment, 3 s without compound and 3 s with 1 nM, in a new folder
+        /// whose name holds "_backup" and the raw data extension (the file names must not mind).</summary>
         private static string Sample(out string folder)
         {
-            folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension);
             return Generator.Write(folder, new Generator.Options
             {
                 Columns = 4, Rows = 4, Duration = 3000000,
