@@ -33,10 +33,11 @@ namespace CardioPlots.IOPlot
             this.comboChannel = this.AddCombo(new string[0], null, "Channel", s => this.EvtControl?.Invoke(this, new ControlEventArgs(enCommand.Change, int.Parse(s))));
         }
 
-        /// <summary>Places the detection cursor at ts (µs) and lists the shown channels.</summary>
+        /// <summary>Places the detection cursor at ts (µs), centres the X range on it and lists the shown channels.</summary>
         public void SetDetectionTimeStamp(long ts)
         {
             this.SetCursorX(ts, false);
+            this.XMin = this.Limit(ts - this.XSpan / 2);
             foreach (int id in this.TraceIDs)
             {
                 if (!this.comboChannel.Items.Contains(id.ToString()))
