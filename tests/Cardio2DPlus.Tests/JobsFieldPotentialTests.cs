@@ -57,6 +57,8 @@ namespace Cardio2DPlus.Tests
         private static void Run(Action<MainForm, Control, string> job)
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            string appSettings = null;
+            byte[] kept = null;
             try
             {
                 string file = Generator.Write(folder, new Generator.Options
@@ -68,6 +70,9 @@ namespace Cardio2DPlus.Tests
                 {
                     Control control = Field<Control>(form, "control");
                     Directory.CreateDirectory(control.SettingsPath);
+                    // opening a file stores its folder there; the user's settings are put back below
+                    appSettings = control.ApplicationSettingsFile;
+                    kept = File.Exists(appSettings) ? File.ReadAllBytes(appSettings) : null;
                     form.Show();
                     control.OpenRawDataFile(file);
                     Pump(() => control.GetTaskState(Control.enTask.OpenFile) == Control.enTaskState.Finished
@@ -78,6 +83,14 @@ namespace Cardio2DPlus.Tests
             finally
             {
                 Directory.Delete(folder, true);
+                if (kept != null)
+                {
+                    File.WriteAllBytes(appSettings, kept);
+                }
+                else if (appSettings != null)
+                {
+                    File.Delete(appSettings);
+                }
             }
         }
 

@@ -26,6 +26,8 @@ namespace CardioPlots
             ToolStrip toolStrip = new ToolStrip();
             toolStrip.Dock = dock;
             toolStrip.GripStyle = ToolStripGripStyle.Hidden;
+            // Items wrap onto a second row rather than into the overflow menu, which Mono leaves open.
+            toolStrip.LayoutStyle = ToolStripLayoutStyle.Flow;
             toolStrip.Visible = visible;
             this.toolStrips.Add(toolStrip);
             this.Controls.Add(toolStrip);
