@@ -1,0 +1,231 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Branelor.CardioFileIO;
+using Branelor.CardioTools;
+using CardioInstruments;
+using CardioPlots;
+using CardioPlots.IOPlot;
+using CardioPlots.MEA;
+using RecordingStandIn;
+using enRecordingType = Branelor.CardioFileIO.enRecordingType;
+using Xunit;
+
+namespace Cardio2DPlus.Tests
+{
+    /// <summary>The analysis, heartbeat, averager and QT jobs of the main window, on a stand-in recording.</summary>
+    public class JobsAnalysisTests
+    {
+        private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
+
+        private static void Handle(object form, string handler, EventArgs e)
+        {
+            form.GetType().GetMethod(handler, any).Invoke(form, new object[] { null, e });
+        }
+
+        /// <summary>Pumps the message loop until done holds (at most ms), then asserts it.</summary>
+        private static void Pump(Func<bool> done, int ms = 30000)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < ms)
+            {
+                Application.DoEvents();
+                Thread.Sleep(1);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>The points (x, y as shown) of trace id of a plot.</summary>
+        private static List<(long X, double Y)> Points(PanelIocomp plot, int id)
+        {
+            object trace = ((IDictionary)typeof(PanelIocomp).GetField("traces", any).GetValue(plot))[id];
+            return ((TraceData)trace.GetType().GetField("Data").GetValue(trace)).Points.ToList();
+        }
+
+        /// <summary>Picks item in the plot's own selector, as the user does.</summary>
+        private static void Pick(PanelIocomp plot, string item)
+        {
+            plot.Controls.OfType<ToolStrip>().SelectMany(s => s.Items.OfType<ToolStripComboBox>()).First(c => c.Items.Contains(item)).SelectedItem = item;
+        }
+
+        private static int At(PropertyMEA mea, int column, int row)
+        {
+            return mea.Channels.Values.First(c => c.DisplayGridColumn == column && c.DisplayGridRow == row).ID;
+        }
+
+        /// <summary>A 4 × 4 stand-in experiment paced at grid 0,0 (1 ms per electrode distance), 3 s each
+        /// without compound, with 1 nM and with 100 nM, opened in a shown main window; analysed first
+        /// with the default parameters unless analyse is false.</summary>
+        private static void Run(Action<MainForm, Control> job, bool analyse = true)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            try
+            {
+                string file = Generator.Write(folder, new Generator.Options
+                {
+                    Columns = 4, Rows = 4, Duration = 3000000,
+                    Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000), new Generator.Recording(enRecordingType.micro_gal, 100000) }
+                });
+                using (MainForm form = new MainForm())
+                {
+                    Control control = Field<Control>(form, "control");
+                    Directory.CreateDirectory(control.SettingsPath);
+                    form.Show();
+                    control.OpenRawDataFile(file);
+                    Pump(() => control.GetTaskState(Control.enTask.OpenFile) == Control.enTaskState.Finished);
+                    // their modal warnings would stop the replay
+                    control.Analyzer.SendEvtError(Analyzer.enError.NoHeartbeats, false);
+                    control.Analyzer.SendEvtError(Analyzer.enError.NoTWave, false);
+                    if (analyse)
+                    {
+                        control.Command(Control.enTask.ReAnalyze, Control.enCommand.Start);
+                        Pump(() => control.GetTaskState(Control.enTask.ReAnalyze) == Control.enTaskState.Finished);
+                    }
+                    job(form, control);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void StopMidRunLeavesTheProgramUsableAndAChangedAveragingWindowTakesEffect()
+        {
+            Run((form, control) =>
+            {
+                using (DlgAnalyze dlg = new DlgAnalyze(control))
+                {
+                    dlg.Show();
+                    bool stopped = false;
+                    // the user presses Stop on the first heartbeat of the first of three recordings
+                    control.Analyzer.EvtNaPeak += (s, e) =>
+                    {
+                        if (!stopped)
+                        {
+                            stopped = true;
+                            dlg.Invoke(new Action(() => Handle(dlg, "OnButtonStartStopClick", EventArgs.Empty)));
+                        }
+                    };
+                    Handle(dlg, "OnButtonStartStopClick", EventArgs.Empty);
+                    Pump(() => control.GetTaskState(Control.enTask.ReAnalyze) == Control.enTaskState.Finished);
+                    Pump(() => Field<Button>(dlg, "buttonClose").Enabled);
+                    Assert.Equal(new List<int> { 0 }, control.Analyzer.Results.GetRecordingIDs());
+                    Assert.Equal(0, Field<ProgressBar>(dlg, "progressBarAnalyze").Value);
+
+                    // -50..300 ms instead of -50..500 ms for every recording, then a whole run
+                    Field<NumericUpDown>(dlg, "upDownAveragerPostInterval").Value = 300;
+                    Handle(dlg, "OnButtonAveragerApplyToAllClick", EventArgs.Empty);
+                    Handle(dlg, "OnButtonStartStopClick", EventArgs.Empty);
+                    Pump(() => control.GetTaskState(Control.enTask.ReAnalyze) == Control.enTaskState.Finished);
+                    Assert.Equal(new List<int> { 0, 1, 2 }, control.Analyzer.Results.GetRecordingIDs());
+                    foreach (int rec in new[] { 0, 1, 2 })
+                        Assert.Equal(3501, control.Analyzer.Results.GetAverage(rec, control.Settings.MEA.ProcessDataChIDs[0]).Mean.Length);
+                    Handle(dlg, "OnButtonCloseClick", EventArgs.Empty);
+                }
+            }, false);
+        }
+
+        [Fact]
+        public void HeartbeatsStepAndPlayWithTheirLatencyMapRawDataCursorAndPath()
+        {
+            Run((form, control) =>
+            {
+                long map = -1;
+                control.MapCreatorPropagation.EvtNewMap += (s, e) => map = e.TimeStamp;
+                List<NaPeak2D> beats = control.Analyzer.Results.GetNaPeaks2D(0);
+                Assert.Equal(3, beats.Count);
+                Action<RawDataNaPeaks.enCommand> press = c => Handle(form, "OnPanelTabHBNaPeaksEvtControl", new RawDataNaPeaks.ControlEventArgs(c));
+
+                press(RawDataNaPeaks.enCommand.Next);
+                Pump(() => map == beats[1].TimeStamp);
+                Assert.Equal(1, form.DisplayNaPeak2DIndex);
+                // the colour scale spans this beat's latencies: 0 next to the pacemaker (grid 0,0 has no electrode), 2.6 ms at grid 3,2
+                long[] latencies = beats[1].Latencies.Values.Concat(beats[1].InterpolatedLatencies.Values).ToArray();
+                Assert.Equal(0, control.Settings.MapPropagation.Min);
+                Assert.Equal(latencies.Max(), control.Settings.MapPropagation.Max);
+                Assert.Equal(2600, control.Settings.MapPropagation.Max);
+                press(RawDataNaPeaks.enCommand.Previous);
+                Pump(() => map == beats[0].TimeStamp);
+                press(RawDataNaPeaks.enCommand.Play);
+                Pump(() => map == beats[1].TimeStamp, 5000);
+                press(RawDataNaPeaks.enCommand.Pause);
+                Pump(() => !Field<System.Timers.Timer>(form, "timerPlayback").Enabled);
+
+                // A single electrode's raw data around its detection, centred on the detection cursor.
+                form.DisplayNaPeak2DIndex = 1;
+                PropertyMEA mea = control.Settings.MEA;
+                int ch = At(mea, 1, 1);
+                long latency = beats[1].Latencies[ch], detection = beats[1].TimeStamp + latency;
+                Handle(form, "OnPanelTabHBLatencyColorMapEvtShowChannel", new InteractivePictureBox.EnterPatchEventArgs(ch, beats[1].TimeStamp));
+                RawDataWithDetection raw = Field<RawDataWithDetection>(form, "panelTabHBRawDataWithDetection");
+                Assert.True(raw.HasTrace(ch));
+                Assert.Equal(detection, Field<PropertyPlotRawData>(form, "propTabHBRawDataWithDetection").CursorXTimeStamp);
+                Assert.Equal(detection - raw.XSpan / 2, raw.XMin);
+
+                // Dragging the cursor 2 ms later moves that electrode's latency (to the tick).
+                Handle(form, "OnPanelTabHBRawDataWithDetectionEvtCursorXChangedFinished", new PanelIocomp.CursorXChangedEventArgs(detection + 2049, new List<int> { ch }));
+                Assert.Equal(latency + 2000, beats[1].Latencies[ch]);
+                Assert.Equal(detection - latency, beats[1].TimeStamp);
+
+                // A path along grid row 0 from column 1 to 2: 1 ms over 200 µm, 20 cm/s.
+                Handle(form, "OnPanelTabHBLatencyColorMapEvtControl", new PanelColorMap.ControlEventArgs(PanelColorMap.enCommand.SelectPath));
+                Handle(form, "OnPanelTabHBLatencyColorMapEvtSelectPath", new InteractivePictureBox.MultiPatchEventArgs(new List<int> { At(mea, 1, 0), At(mea, 2, 0) }));
+                OfflineParameter propagation = Field<OfflineParameter>(form, "panelTabHBPropagation");
+                foreach (int rec in new[] { 0, 1, 2 })
+                {
+                    Assert.Equal(control.Analyzer.Results.GetNaPeaks2D(rec).Select(b => b.TimeStamp), Points(propagation, rec).Select(p => p.X));
+                    Assert.All(Points(propagation, rec), p => Assert.Equal(1, p.Y, 6));
+                }
+                Pick(propagation, "Velocity");
+                Assert.All(Points(propagation, 2), p => Assert.Equal(20, p.Y, 6));
+            });
+        }
+
+        [Fact]
+        public void AveragesPerElectrodeAndRecordingAManualTMarkerAndTheDoseResponse()
+        {
+            Run((form, control) =>
+            {
+                ResultsIO results = control.Analyzer.Results;
+                int ch = form.DisplaySingleChID;
+                RecordingOverlay recordings = Field<RecordingOverlay>(form, "panelTabAveragerRecordingOverlay");
+                Assert.True(new[] { 0, 1, 2 }.All(recordings.HasTrace));
+
+                // Clicking an electrode of the averager's grid adds and removes its average.
+                int other = control.Settings.MEA.ProcessDataChIDs.First(c => c != ch);
+                RawDataAverage electrodes = Field<RawDataAverage>(form, "panelTabAveragerChannelOverlay");
+                Handle(form, "OnPanelTabAveragerMEARawDataEvtChannelClicked", new PanelRawData.ChannelClickedEventArgs(other, PanelRawData.enState.Running));
+                Assert.True(electrodes.HasTrace(other));
+                Handle(form, "OnPanelTabAveragerMEARawDataEvtChannelClicked", new PanelRawData.ChannelClickedEventArgs(other, PanelRawData.enState.Stopped));
+                Assert.False(electrodes.HasTrace(other));
+
+                // T of 1 nM moved by hand to 350.049 ms: kept to the tick, with the average's value there.
+                Handle(form, "OnPanelTabQTRecordingsPlotEvtQTIntervalManuallyChanged", new RecordingsPlotWithDetection.QTIntervalManuallyChangedEventArgs(1, 350049));
+                QTIntervalAve manual = results.GetQTFromAverage(1, ch);
+                Assert.True(manual.ManuallyChanged);
+                Assert.Equal(350000, manual.TTimeStamp);
+                Assert.Equal(results.GetAverage(1, ch).Mean[4000], manual.TAmplitude);
+
+                // Normalised to the first dose (1 nM), 100 nM is plotted in %; absolute, both doses in ms.
+                long t100 = results.GetQTFromAverage(2, ch).TTimeStamp;
+                OfflineParameter doseResponse = Field<OfflineParameter>(form, "panelTabQTDoseResponsePlot");
+                var point = Assert.Single(Points(doseResponse, 0));
+                Assert.Equal(100000, point.X);
+                Assert.Equal(100.0 * t100 / 350000, point.Y, 6);
+                Pick(doseResponse, "Absolute");
+                Assert.Equal(new long[] { 1000, 100000 }, Points(doseResponse, 0).Select(p => p.X));
+                Assert.Equal(350, Points(doseResponse, 0)[0].Y, 6);
+                Assert.Equal(t100 / 1000.0, Points(doseResponse, 0)[1].Y, 6);
+            });
+        }
+    }
+}
