@@ -221,6 +221,8 @@ namespace Cardio2DPlus.Tests
                 var point = Assert.Single(Points(doseResponse, 0));
                 Assert.Equal(100000, point.X);
                 Assert.Equal(100.0 * t100 / 350000, point.Y, 6);
+                // a single dose is shown a decade either side
+                Assert.Equal((10000, 990000), (doseResponse.XMin, doseResponse.XSpan));
                 Pick(doseResponse, "Absolute");
                 Assert.Equal(new long[] { 1000, 100000 }, Points(doseResponse, 0).Select(p => p.X));
                 Assert.Equal(350, Points(doseResponse, 0)[0].Y, 6);

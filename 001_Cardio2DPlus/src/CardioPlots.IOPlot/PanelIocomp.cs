@@ -393,6 +393,12 @@ namespace CardioPlots.IOPlot
             }
             if (found)
             {
+                if (min == max && this.xScaleType == Iocomp.Types.ScaleType.Log10)
+                {
+                    // a single dose: a decade either side
+                    min /= 10;
+                    max *= 10;
+                }
                 this.XMin = min;
                 this.XSpan = max - min;
             }
