@@ -25,7 +25,7 @@ namespace Cardio2DPlus.Tests
             folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension);
             return Generator.Write(folder, new Generator.Options
             {
-                Columns = 4, Rows = 4, Duration = 3000000,
+                FileName = "S" + Guid.NewGuid().ToString("N"), Columns = 4, Rows = 4, Duration = 3000000,
                 Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }
             });
         }
@@ -120,7 +120,7 @@ namespace Cardio2DPlus.Tests
                     MethodInfo save = typeof(MainForm).GetMethod("MenuFileSaveResultFileClick", any);
                     for (int i = 0; i < 3; i++)
                         save.Invoke(form, new object[] { null, EventArgs.Empty });
-                    Assert.Equal(new[] { "Sample.c2a", "Sample.c2d", "Sample.c2r", "Sample.c2s", "Sample__backup1.c2a", "Sample__backup1.c2r", "Sample__backup2.c2a", "Sample__backup2.c2r" },
+                    Assert.Equal(new[] { ".c2a", ".c2d", ".c2r", ".c2s", "__backup1.c2a", "__backup1.c2r", "__backup2.c2a", "__backup2.c2r" }.Select(e => Path.GetFileNameWithoutExtension(file) + e),
                         Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
 
                     int ch = control.Settings.MEA.ProcessDataChIDs[3];
@@ -148,6 +148,7 @@ namespace Cardio2DPlus.Tests
         public void TheExportDialogNamesTheDosesAndWritesItsFiveFiles()
         {
             string file = Sample(out string folder);
+            (string, string, string, int)[] exports = { };
             try
             {
                 using (MainForm form = new MainForm())
@@ -161,31 +162,34 @@ namespace Cardio2DPlus.Tests
                         ComboBox recordings = Field<ComboBox>(dlg, "comboBoxRecording");
                         Assert.Equal(new object[] { "Recording 0: 0 pM", "Recording 1: 1 nM" }, recordings.Items.Cast<object>());
                         Assert.Equal("Recording 1: 1 nM", recordings.SelectedItem);
-                        Field<SaveFileDialog>(dlg, "dlgSaveFile").InitialDirectory = folder;
-                        string name = control.Settings.MEA.Channels[ch].Name;
-                        var exports = new[]
+                        // Mono's file dialog keeps its last folder for later dialogs: one that stays.
+                        Field<SaveFileDialog>(dlg, "dlgSaveFile").InitialDirectory = Path.GetTempPath();
+                        string el = "_El" + control.Settings.MEA.Channels[ch].Name;
+                        exports = new[]
                         {
-                            ("buttonExportHBSingle", "Export Heartbeat Data", "Sample_Rec1_El" + name + "_Heartbeats.csv", 3),
-                            ("buttonExportHB2DData", "Export 2D Heartbeat Data", "Sample_Rec1_Heartbeats2D.csv", 3),
-                            ("buttonExportAverage", "Export Averaged Heartbeat Intervals", "Sample_Rec1_El" + name + "_AveragedHearbeat.csv", 5501),
-                            ("buttonExportDoseResponse", "Export Dose-Response Data", "Sample_El" + name + "_DoseResponse.csv", 2),
-                            ("buttonExportDoseResponse2D", "Export 2D Dose-Response Data", "Sample_DoseResponse2D.csv", 2),
-                        };
+                            ("buttonExportHBSingle", "Export Heartbeat Data", "_Rec1" + el + "_Heartbeats.csv", 3),
+                            ("buttonExportHB2DData", "Export 2D Heartbeat Data", "_Rec1_Heartbeats2D.csv", 3),
+                            ("buttonExportAverage", "Export Averaged Heartbeat Intervals", "_Rec1" + el + "_AveragedHearbeat.csv", 5501),
+                            ("buttonExportDoseResponse", "Export Dose-Response Data", el + "_DoseResponse.csv", 2),
+                            ("buttonExportDoseResponse2D", "Export 2D Dose-Response Data", "_DoseResponse2D.csv", 2),
+                        }.Select(x => (x.Item1, x.Item2, Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(file) + x.Item3), x.Item4)).ToArray();
                         for (int tab = 0; tab < exports.Length; tab++)
                         {
                             var (button, title, csv, rows) = exports[tab];
                             Field<TabControl>(dlg, "tabControlSelectCategory").SelectedIndex = tab;
                             Answer(title, f => f.Controls.Cast<System.Windows.Forms.Control>().OfType<Button>().First(b => b.Text == "Save").PerformClick(),
                                 () => Field<Button>(dlg, button).PerformClick());
-                            Assert.Equal(rows + 1, File.ReadAllLines(Path.Combine(folder, csv)).Length);
+                            Assert.Equal(rows + 1, File.ReadAllLines(csv).Length);
                         }
-                        Assert.StartsWith("1,1000,", File.ReadAllLines(Path.Combine(folder, "Sample_DoseResponse2D.csv"))[2]);
+                        Assert.StartsWith("1,1000,", File.ReadAllLines(exports[4].Item3)[2]);
                     }
                 }
             }
             finally
             {
                 Directory.Delete(folder, true);
+                foreach (var export in exports)
+                    File.Delete(export.Item3);
             }
         }
 
