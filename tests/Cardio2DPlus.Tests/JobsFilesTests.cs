@@ -18,27 +18,41 @@ namespace Cardio2DPlus.Tests
 
         private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
 
-        /// <summary>A 4 × 4 stand-in experiment, 3 s without compound and 3 s with 1 nM, in a new folder
-        /// whose name holds "_backup" and the raw data extension (the file names must not mind).</summary>
-        private static string Sample(out string folder)
+        /// <summary>Runs a job on a 4 × 4 stand-in experiment (3 s without compound, 3 s with 1 nM) opened in the
+        /// shown main window, as Program shows it. The folder's name holds "_backup" and the raw data
+        /// extension (file names must not mind); the user's application settings are put back after.</summary>
+        private static void Run(Action<MainForm, Control, string> job)
         {
-            folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension);
-            return Generator.Write(folder, new Generator.Options
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension);
+            string appSettings = null;
+            byte[] kept = null;
+            try
             {
-                FileName = "S" + Guid.NewGuid().ToString("N"), Columns = 4, Rows = 4, Duration = 3000000,
-                Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }
-            });
-        }
-
-        /// <summary>Shows the main window, as Program does, and opens the raw data file through its Control.</summary>
-        private static Control Open(MainForm form, string file)
-        {
-            Control control = Field<Control>(form, "control");
-            // made by the installer (the README's start command here)
-            Directory.CreateDirectory(control.SettingsPath);
-            form.Show();
-            control.OpenRawDataFile(file);
-            return control;
+                string file = Generator.Write(folder, new Generator.Options
+                {
+                    FileName = "S" + Guid.NewGuid().ToString("N"), Columns = 4, Rows = 4, Duration = 3000000,
+                    Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }
+                });
+                using (MainForm form = new MainForm())
+                {
+                    Control control = Field<Control>(form, "control");
+                    // made by the installer (the README's start command here)
+                    Directory.CreateDirectory(control.SettingsPath);
+                    appSettings = control.ApplicationSettingsFile;
+                    kept = File.Exists(appSettings) ? File.ReadAllBytes(appSettings) : null;
+                    form.Show();
+                    control.OpenRawDataFile(file);
+                    job(form, control, file);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                if (kept != null)
+                    File.WriteAllBytes(appSettings, kept);
+                else if (appSettings != null)
+                    File.Delete(appSettings);
+            }
         }
 
         private static void Analyze(Control control)
@@ -78,31 +92,22 @@ namespace Cardio2DPlus.Tests
         [Fact]
         public void TheMainWindowOpensARecordingAndRefusesASettingsFileOfAnotherGUID()
         {
-            string file = Sample(out string folder);
-            try
+            Run((form, control, file) =>
             {
-                using (MainForm form = new MainForm())
-                {
-                    Control control = Open(form, file);
-                    Assert.Equal(new[] { "Field Potential", "ROE Selection", "Heartbeat", "HB Averager", "QT Analysis" },
-                        Field<TabControl>(form, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text));
-                    Assert.Equal("Cardio2D-Settings", Field<TreeView>(form, "treeViewSettings").Nodes[0].Text);
-                    Assert.Equal(2, Field<ListView>(Field<PanelRecordingControlWithTable>(form, "panelRecordingControl"), "listViewRecordings").Items.Count);
-                    Guid guid = control.Settings.GUID;
+                Assert.Equal(new[] { "Field Potential", "ROE Selection", "Heartbeat", "HB Averager", "QT Analysis" },
+                    Field<TabControl>(form, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text));
+                Assert.Equal("Cardio2D-Settings", Field<TreeView>(form, "treeViewSettings").Nodes[0].Text);
+                Assert.Equal(2, Field<ListView>(Field<PanelRecordingControlWithTable>(form, "panelRecordingControl"), "listViewRecordings").Items.Count);
+                Guid guid = control.Settings.GUID;
 
-                    string other = Path.Combine(folder, "Other." + RawDataFile.Extension);
-                    File.Copy(file, other);
-                    string settings = File.ReadAllText(Path.ChangeExtension(file, SettingsFile.Extension));
-                    File.WriteAllText(Path.ChangeExtension(other, SettingsFile.Extension), settings.Replace(guid.ToString(), Guid.NewGuid().ToString()));
-                    Answer("Wrong File ID", f => f.Close(), () => control.OpenRawDataFile(other));
-                    Assert.Equal(file, control.RawDataFileName);
-                    Assert.Equal(guid, control.Settings.GUID);
-                }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+                string other = Path.Combine(Path.GetDirectoryName(file), "Other." + RawDataFile.Extension);
+                File.Copy(file, other);
+                string settings = File.ReadAllText(Path.ChangeExtension(file, SettingsFile.Extension));
+                File.WriteAllText(Path.ChangeExtension(other, SettingsFile.Extension), settings.Replace(guid.ToString(), Guid.NewGuid().ToString()));
+                Answer("Wrong File ID", f => f.Close(), () => control.OpenRawDataFile(other));
+                Assert.Equal(file, control.RawDataFileName);
+                Assert.Equal(guid, control.Settings.GUID);
+            });
         }
 
         /// <summary>Job 9: File > Save Result File backs the earlier pair of files up as __backup1, __backup2;
@@ -110,36 +115,27 @@ namespace Cardio2DPlus.Tests
         [Fact]
         public void SavingBacksUpEarlierResultsAndReopeningTheRawDataFileLoadsThem()
         {
-            string file = Sample(out string folder);
-            try
+            Run((form, control, file) =>
             {
-                using (MainForm form = new MainForm())
-                {
-                    Control control = Open(form, file);
-                    Analyze(control);
-                    MethodInfo save = typeof(MainForm).GetMethod("MenuFileSaveResultFileClick", any);
-                    for (int i = 0; i < 3; i++)
-                        save.Invoke(form, new object[] { null, EventArgs.Empty });
-                    Assert.Equal(new[] { ".c2a", ".c2d", ".c2r", ".c2s", "__backup1.c2a", "__backup1.c2r", "__backup2.c2a", "__backup2.c2r" }.Select(e => Path.GetFileNameWithoutExtension(file) + e),
-                        Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+                Analyze(control);
+                MethodInfo save = typeof(MainForm).GetMethod("MenuFileSaveResultFileClick", any);
+                for (int i = 0; i < 3; i++)
+                    save.Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.Equal(new[] { ".c2a", ".c2d", ".c2r", ".c2s", "__backup1.c2a", "__backup1.c2r", "__backup2.c2a", "__backup2.c2r" }.Select(e => Path.GetFileNameWithoutExtension(file) + e),
+                    Directory.GetFiles(Path.GetDirectoryName(file)).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
 
-                    int ch = control.Settings.MEA.ProcessDataChIDs[3];
-                    List<long> peaks = control.Analyzer.Results.GetNaPeaks(1, ch).Select(p => p.TimeStamp).ToList();
-                    long qt = control.Analyzer.Results.GetQTFromAverage(1, ch).TTimeStamp;
-                    control.Analyzer.Reset();
-                    control.OpenRawDataFile(file);
-                    Assert.Equal(Path.ChangeExtension(file, ResultsFile.Extension), control.ResultFileName);
-                    Assert.Equal(file, control.RawDataFileName);
-                    Assert.Equal(new List<int> { 0, 1 }, control.Analyzer.Results.GetRecordingIDs());
-                    Assert.Equal(peaks, control.Analyzer.Results.GetNaPeaks(1, ch).Select(p => p.TimeStamp));
-                    Assert.Equal(qt, control.Analyzer.Results.GetQTFromAverage(1, ch).TTimeStamp);
-                    Assert.Equal(3, control.Analyzer.GetNaPeak2DCount(1));
-                }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+                int ch = control.Settings.MEA.ProcessDataChIDs[3];
+                List<long> peaks = control.Analyzer.Results.GetNaPeaks(1, ch).Select(p => p.TimeStamp).ToList();
+                long qt = control.Analyzer.Results.GetQTFromAverage(1, ch).TTimeStamp;
+                control.Analyzer.Reset();
+                control.OpenRawDataFile(file);
+                Assert.Equal(Path.ChangeExtension(file, ResultsFile.Extension), control.ResultFileName);
+                Assert.Equal(file, control.RawDataFileName);
+                Assert.Equal(new List<int> { 0, 1 }, control.Analyzer.Results.GetRecordingIDs());
+                Assert.Equal(peaks, control.Analyzer.Results.GetNaPeaks(1, ch).Select(p => p.TimeStamp));
+                Assert.Equal(qt, control.Analyzer.Results.GetQTFromAverage(1, ch).TTimeStamp);
+                Assert.Equal(3, control.Analyzer.GetNaPeak2DCount(1));
+            });
         }
 
         /// <summary>Job 10: the export dialog names each recording with its own dose, and each of its five
@@ -147,50 +143,48 @@ namespace Cardio2DPlus.Tests
         [Fact]
         public void TheExportDialogNamesTheDosesAndWritesItsFiveFiles()
         {
-            string file = Sample(out string folder);
-            (string, string, string, int)[] exports = { };
-            try
+            Run((form, control, file) =>
             {
-                using (MainForm form = new MainForm())
+                Analyze(control);
+                int ch = control.Settings.MEA.ProcessDataChIDs[0];
+                using (DlgResultExport dlg = new DlgResultExport(control, 1, ch))
                 {
-                    Control control = Open(form, file);
-                    Analyze(control);
-                    int ch = control.Settings.MEA.ProcessDataChIDs[0];
-                    using (DlgResultExport dlg = new DlgResultExport(control, 1, ch))
+                    dlg.Show();
+                    ComboBox recordings = Field<ComboBox>(dlg, "comboBoxRecording");
+                    Assert.Equal(new object[] { "Recording 0: 0 pM", "Recording 1: 1 nM" }, recordings.Items.Cast<object>());
+                    Assert.Equal("Recording 1: 1 nM", recordings.SelectedItem);
+                    // Mono's file dialog keeps its last folder for later dialogs: one that stays.
+                    Field<SaveFileDialog>(dlg, "dlgSaveFile").InitialDirectory = Path.GetTempPath();
+                    string el = "_El" + control.Settings.MEA.Channels[ch].Name;
+                    var exports = new[]
                     {
-                        dlg.Show();
-                        ComboBox recordings = Field<ComboBox>(dlg, "comboBoxRecording");
-                        Assert.Equal(new object[] { "Recording 0: 0 pM", "Recording 1: 1 nM" }, recordings.Items.Cast<object>());
-                        Assert.Equal("Recording 1: 1 nM", recordings.SelectedItem);
-                        // Mono's file dialog keeps its last folder for later dialogs: one that stays.
-                        Field<SaveFileDialog>(dlg, "dlgSaveFile").InitialDirectory = Path.GetTempPath();
-                        string el = "_El" + control.Settings.MEA.Channels[ch].Name;
-                        exports = new[]
+                        ("buttonExportHBSingle", "Export Heartbeat Data", "_Rec1" + el + "_Heartbeats.csv", 3),
+                        ("buttonExportHB2DData", "Export 2D Heartbeat Data", "_Rec1_Heartbeats2D.csv", 3),
+                        ("buttonExportAverage", "Export Averaged Heartbeat Intervals", "_Rec1" + el + "_AveragedHearbeat.csv", 5501),
+                        ("buttonExportDoseResponse", "Export Dose-Response Data", el + "_DoseResponse.csv", 2),
+                        ("buttonExportDoseResponse2D", "Export 2D Dose-Response Data", "_DoseResponse2D.csv", 2),
+                    };
+                    for (int tab = 0; tab < exports.Length; tab++)
+                    {
+                        var (button, title, name, rows) = exports[tab];
+                        string csv = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(file) + name);
+                        try
                         {
-                            ("buttonExportHBSingle", "Export Heartbeat Data", "_Rec1" + el + "_Heartbeats.csv", 3),
-                            ("buttonExportHB2DData", "Export 2D Heartbeat Data", "_Rec1_Heartbeats2D.csv", 3),
-                            ("buttonExportAverage", "Export Averaged Heartbeat Intervals", "_Rec1" + el + "_AveragedHearbeat.csv", 5501),
-                            ("buttonExportDoseResponse", "Export Dose-Response Data", el + "_DoseResponse.csv", 2),
-                            ("buttonExportDoseResponse2D", "Export 2D Dose-Response Data", "_DoseResponse2D.csv", 2),
-                        }.Select(x => (x.Item1, x.Item2, Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(file) + x.Item3), x.Item4)).ToArray();
-                        for (int tab = 0; tab < exports.Length; tab++)
-                        {
-                            var (button, title, csv, rows) = exports[tab];
                             Field<TabControl>(dlg, "tabControlSelectCategory").SelectedIndex = tab;
                             Answer(title, f => f.Controls.Cast<System.Windows.Forms.Control>().OfType<Button>().First(b => b.Text == "Save").PerformClick(),
                                 () => Field<Button>(dlg, button).PerformClick());
-                            Assert.Equal(rows + 1, File.ReadAllLines(csv).Length);
+                            string[] lines = File.ReadAllLines(csv);
+                            Assert.Equal(rows + 1, lines.Length);
+                            if (tab == 4)
+                                Assert.StartsWith("1,1000,", lines[2]);
                         }
-                        Assert.StartsWith("1,1000,", File.ReadAllLines(exports[4].Item3)[2]);
+                        finally
+                        {
+                            File.Delete(csv);
+                        }
                     }
                 }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-                foreach (var export in exports)
-                    File.Delete(export.Item3);
-            }
+            });
         }
 
         /// <summary>Job 11: Help > About shows the assembly's product, version, description, copyright and
