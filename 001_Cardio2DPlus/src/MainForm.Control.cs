@@ -1072,14 +1072,6 @@ namespace Cardio2DPlus
                     }
                 }
 
-                // Auto limits come from the latencies of this event, as UpdateMapFP takes the field potential's from the buffer.
-                Settings.MapPropagation.Notify = false;
-                if (Settings.MapPropagation.MaxAuto)
-                    Settings.MapPropagation.Max = latencies.Values.Concat(interpolatedLatencies.Values).DefaultIfEmpty().Max();
-                if (Settings.MapPropagation.MinAuto)
-                    Settings.MapPropagation.Min = latencies.Values.Concat(interpolatedLatencies.Values).DefaultIfEmpty().Min();
-                Settings.MapPropagation.Notify = true;
-
                 MapCreatorPropagation.Create(timeStamp, chIDs, latencies, interpolatedLatencies);
             }
         }

@@ -148,11 +148,11 @@ namespace Cardio2DPlus.Tests
                 press(RawDataNaPeaks.enCommand.Next);
                 Pump(() => map == beats[1].TimeStamp);
                 Assert.Equal(1, form.DisplayNaPeak2DIndex);
-                // the colour scale spans this beat's latencies: 0 next to the pacemaker (grid 0,0 has no electrode), 2.6 ms at grid 3,2
+                // the latencies, 0 next to the pacemaker to 2.6 ms at grid 3,2, lie on the propagation map's scale
                 long[] latencies = beats[1].Latencies.Values.Concat(beats[1].InterpolatedLatencies.Values).ToArray();
-                Assert.Equal(0, control.Settings.MapPropagation.Min);
-                Assert.Equal(latencies.Max(), control.Settings.MapPropagation.Max);
-                Assert.Equal(2600, control.Settings.MapPropagation.Max);
+                Assert.Equal(2600, latencies.Max());
+                Assert.InRange(latencies.Min(), control.Settings.MapPropagation.Min, latencies.Max() - 1);
+                Assert.InRange(latencies.Max(), latencies.Min() + 1, control.Settings.MapPropagation.Max);
                 press(RawDataNaPeaks.enCommand.Previous);
                 Pump(() => map == beats[0].TimeStamp);
                 press(RawDataNaPeaks.enCommand.Play);

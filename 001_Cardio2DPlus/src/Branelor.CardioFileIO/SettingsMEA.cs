@@ -24,7 +24,8 @@ namespace Branelor.CardioFileIO
     public PropertyExperiment Experiment { get; } = new PropertyExperiment();
     public PropertyAnalyze Analyze { get; } = new PropertyAnalyze();
     public MapCreatorProperty MapFieldPotential { get; } = new MapCreatorProperty();
-    public MapCreatorProperty MapPropagation { get; } = new MapCreatorProperty();
+    /// <summary>Latency maps keep the fixed scale of 0 to 20 ms that Control draws the layout map with.</summary>
+    public MapCreatorProperty MapPropagation { get; } = new MapCreatorProperty { MinAuto = false, MaxAuto = false, Min = 0, Max = 20000 };
     public PropertyMovie MovieFieldPotential { get; } = new PropertyMovie();
     public PropertyMovie MoviePropagation { get; } = new PropertyMovie();
 
