@@ -208,7 +208,8 @@ namespace Cardio2DPlus.Tests
 
                 int maps = 0;
                 long last = -1;
-                control.MapCreatorFP.EvtNewMap += (s, e) => { last = e.TimeStamp; Interlocked.Increment(ref maps); };
+                // counted as the recorder takes them: a map still in flight when Stop ends the recording is not a frame
+                control.MapCreatorFP.EvtNewMap += (s, e) => { last = e.TimeStamp; if (control.MovieRecorderFP.IsRecording) Interlocked.Increment(ref maps); };
                 Button(zoom, "Start Movie").PerformClick();
                 Button(zoom, "Pause").PerformClick();
                 var watch = System.Diagnostics.Stopwatch.StartNew();
