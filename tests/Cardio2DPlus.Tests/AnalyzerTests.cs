@@ -119,54 +119,34 @@ namespace Cardio2DPlus.Tests
         [Fact]
         public void AStandInRecordingReAnalysedThroughControlGivesItsRateLatenciesAndQT()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            try
+            var options = new Generator.Options
             {
-                string file = Generator.Write(folder, new Generator.Options
-                {
-                    Columns = 4, Rows = 4, Duration = 3000000,
-                    Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 100000) }
-                });
-                using (MainForm form = new MainForm())
-                {
-                    Control control = (Control)typeof(MainForm).GetField("control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
-                    // made by the installer (the README's start command here); opening a file writes the application settings there
-                    Directory.CreateDirectory(control.SettingsPath);
-                    form.Show();
-                    control.OpenRawDataFile(file);
-                    // Their modal warnings would stop the replay; a missed beat fails below instead.
-                    control.Analyzer.SendEvtError(Analyzer.enError.NoHeartbeats, false);
-                    control.Analyzer.SendEvtError(Analyzer.enError.NoTWave, false);
-                    control.Command(Control.enTask.ReAnalyze, Control.enCommand.Start);
-                    var watch = System.Diagnostics.Stopwatch.StartNew();
-                    while (control.GetTaskState(Control.enTask.ReAnalyze) != Control.enTaskState.Finished && watch.ElapsedMilliseconds < 60000)
-                        System.Windows.Forms.Application.DoEvents();
-                    Assert.Equal(Control.enTaskState.Finished, control.GetTaskState(Control.enTask.ReAnalyze));
+                Columns = 4, Rows = 4, Duration = 3000000,
+                Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 100000) }
+            };
+            StandInMainWindow.Run(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), options, (form, control, file) =>
+            {
+                StandInMainWindow.Analyze(control);
 
-                    ResultsIO results = control.Analyzer.Results;
-                    PropertyMEA mea = control.Settings.MEA;
-                    // 1 ms per electrode distance from the pacemaker, at the nearest sample
-                    Func<int, long> delay = ch => 100 * (long)Math.Round(Math.Sqrt(Math.Pow(mea.Channels[ch].DisplayGridColumn, 2) + Math.Pow(mea.Channels[ch].DisplayGridRow, 2)) * 10);
-                    Assert.Equal(new List<int> { 0, 1 }, results.GetRecordingIDs());
-                    foreach (int recordingID in new[] { 0, 1 })
-                        foreach (int ch in mea.ProcessDataChIDs)
-                            Assert.Equal(new[] { 500000, 1500000, 2500000 }.Select(t => t + delay(ch)), results.GetNaPeaks(recordingID, ch).Select(p => p.TimeStamp));
-                    NaPeak2D beat = results.GetNaPeaks2D(1)[1];
-                    Assert.Equal(1501000, beat.TimeStamp);
-                    Assert.Equal(mea.ProcessDataChIDs.Select(ch => delay(ch) - 1000), mea.ProcessDataChIDs.Select(ch => beat.Latencies[ch]));
-                    // Along grid row 0 from column 1 to 2: one electrode distance in 1 ms.
-                    List<int> row0 = new[] { 1, 2 }.Select(col => mea.Channels.Values.First(c => c.DisplayGridColumn == col && c.DisplayGridRow == 0).ID).ToList();
-                    Assert.Equal(0.2, new NaPeak2DPath(beat, enPropagationPath.Complete, row0, mea).Complete.Velocity, 6);
-                    // 300 ms without compound, 409 ms with 100 nM; the T peak of an average of two noisy beats within 5 ms
-                    foreach (int recordingID in new[] { 0, 1 })
-                        foreach (int ch in mea.ProcessDataChIDs)
-                            Assert.InRange(results.GetQTFromAverage(recordingID, ch).TTimeStamp, Generator.QT(recordingID * 100000) - 5000, Generator.QT(recordingID * 100000) + 5000);
-                }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+                ResultsIO results = control.Analyzer.Results;
+                PropertyMEA mea = control.Settings.MEA;
+                // 1 ms per electrode distance from the pacemaker, at the nearest sample
+                Func<int, long> delay = ch => 100 * (long)Math.Round(Math.Sqrt(Math.Pow(mea.Channels[ch].DisplayGridColumn, 2) + Math.Pow(mea.Channels[ch].DisplayGridRow, 2)) * 10);
+                Assert.Equal(new List<int> { 0, 1 }, results.GetRecordingIDs());
+                foreach (int recordingID in new[] { 0, 1 })
+                    foreach (int ch in mea.ProcessDataChIDs)
+                        Assert.Equal(new[] { 500000, 1500000, 2500000 }.Select(t => t + delay(ch)), results.GetNaPeaks(recordingID, ch).Select(p => p.TimeStamp));
+                NaPeak2D beat = results.GetNaPeaks2D(1)[1];
+                Assert.Equal(1501000, beat.TimeStamp);
+                Assert.Equal(mea.ProcessDataChIDs.Select(ch => delay(ch) - 1000), mea.ProcessDataChIDs.Select(ch => beat.Latencies[ch]));
+                // Along grid row 0 from column 1 to 2: one electrode distance in 1 ms.
+                List<int> row0 = new[] { 1, 2 }.Select(col => mea.Channels.Values.First(c => c.DisplayGridColumn == col && c.DisplayGridRow == 0).ID).ToList();
+                Assert.Equal(0.2, new NaPeak2DPath(beat, enPropagationPath.Complete, row0, mea).Complete.Velocity, 6);
+                // 300 ms without compound, 409 ms with 100 nM; the T peak of an average of two noisy beats within 5 ms
+                foreach (int recordingID in new[] { 0, 1 })
+                    foreach (int ch in mea.ProcessDataChIDs)
+                        Assert.InRange(results.GetQTFromAverage(recordingID, ch).TTimeStamp, Generator.QT(recordingID * 100000) - 5000, Generator.QT(recordingID * 100000) + 5000);
+            });
         }
 
         [Fact]

@@ -15,6 +15,7 @@ using CardioPlots.MEA;
 using RecordingStandIn;
 using enRecordingType = Branelor.CardioFileIO.enRecordingType;
 using Xunit;
+using static Cardio2DPlus.Tests.StandInMainWindow;
 
 namespace Cardio2DPlus.Tests
 {
@@ -22,25 +23,6 @@ namespace Cardio2DPlus.Tests
     public class JobsAnalysisTests
     {
         private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
-
-        private static void Handle(object form, string handler, EventArgs e)
-        {
-            form.GetType().GetMethod(handler, any).Invoke(form, new object[] { null, e });
-        }
-
-        /// <summary>Pumps the message loop until done holds (at most ms), then asserts it.</summary>
-        private static void Pump(Func<bool> done, int ms = 30000)
-        {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < ms)
-            {
-                Application.DoEvents();
-                Thread.Sleep(1);
-            }
-            Assert.True(done());
-        }
 
         /// <summary>The points (x, y as shown) of trace id of a plot.</summary>
         private static List<(long X, double Y)> Points(PanelIocomp plot, int id)
@@ -65,36 +47,19 @@ namespace Cardio2DPlus.Tests
         /// with the default parameters unless analyse is false.</summary>
         private static void Run(Action<MainForm, Control> job, bool analyse = true)
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            try
+            var options = new Generator.Options
             {
-                string file = Generator.Write(folder, new Generator.Options
+                Columns = 4, Rows = 4, Duration = 3000000,
+                Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000), new Generator.Recording(enRecordingType.micro_gal, 100000) }
+            };
+            StandInMainWindow.Run(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), options, (form, control, file) =>
+            {
+                if (analyse)
                 {
-                    Columns = 4, Rows = 4, Duration = 3000000,
-                    Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000), new Generator.Recording(enRecordingType.micro_gal, 100000) }
-                });
-                using (MainForm form = new MainForm())
-                {
-                    Control control = Field<Control>(form, "control");
-                    Directory.CreateDirectory(control.SettingsPath);
-                    form.Show();
-                    control.OpenRawDataFile(file);
-                    Pump(() => control.GetTaskState(Control.enTask.OpenFile) == Control.enTaskState.Finished);
-                    // their modal warnings would stop the replay
-                    control.Analyzer.SendEvtError(Analyzer.enError.NoHeartbeats, false);
-                    control.Analyzer.SendEvtError(Analyzer.enError.NoTWave, false);
-                    if (analyse)
-                    {
-                        control.Command(Control.enTask.ReAnalyze, Control.enCommand.Start);
-                        Pump(() => control.GetTaskState(Control.enTask.ReAnalyze) == Control.enTaskState.Finished);
-                    }
-                    job(form, control);
+                    Analyze(control, 30000);
                 }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+                job(form, control);
+            });
         }
 
         [Fact]

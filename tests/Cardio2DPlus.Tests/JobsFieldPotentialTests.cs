@@ -14,6 +14,7 @@ using IxvoVex;
 using RecordingStandIn;
 using enRecordingType = Branelor.CardioFileIO.enRecordingType;
 using Xunit;
+using static Cardio2DPlus.Tests.StandInMainWindow;
 
 namespace Cardio2DPlus.Tests
 {
@@ -23,75 +24,25 @@ namespace Cardio2DPlus.Tests
         private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
         private const long tick = 100;
 
-        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
-
-        private static IEnumerable<T> All<T>(System.Windows.Forms.Control c)
-        {
-            return new[] { c }.Concat(c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(All<System.Windows.Forms.Control>)).OfType<T>();
-        }
-
         private static ToolStripItem Button(System.Windows.Forms.Control panel, string text)
         {
             return All<ToolStrip>(panel).SelectMany(s => s.Items.Cast<ToolStripItem>()).First(i => i.Text == text);
-        }
-
-        /// <summary>Pumps the message loop until done holds (at most 30 s), then asserts it.</summary>
-        private static void Pump(Func<bool> done, int ms = 30000)
-        {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < ms)
-            {
-                Application.DoEvents();
-                Thread.Sleep(1);
-            }
-            Assert.True(done());
-        }
-
-        private static void Handle(MainForm form, string handler, EventArgs e)
-        {
-            typeof(MainForm).GetMethod(handler, any).Invoke(form, new object[] { null, e });
         }
 
         /// <summary>A 4 × 4 stand-in experiment, 3 s without compound and 3 s with 10 nM, opened in a
         /// shown main window; returns once the first ROI (0..1 s) is buffered.</summary>
         private static void Run(Action<MainForm, Control, string> job)
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            string appSettings = null;
-            byte[] kept = null;
-            try
+            var options = new Generator.Options
             {
-                string file = Generator.Write(folder, new Generator.Options
-                {
-                    Columns = 4, Rows = 4, Duration = 3000000,
-                    Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 10000) }
-                });
-                using (MainForm form = new MainForm())
-                {
-                    Control control = Field<Control>(form, "control");
-                    Directory.CreateDirectory(control.SettingsPath);
-                    // opening a file stores its folder there; the user's settings are put back below
-                    appSettings = control.ApplicationSettingsFile;
-                    kept = File.Exists(appSettings) ? File.ReadAllBytes(appSettings) : null;
-                    form.Show();
-                    control.OpenRawDataFile(file);
-                    Pump(() => control.GetTaskState(Control.enTask.OpenFile) == Control.enTaskState.Finished
-                        && control.GetTaskState(Control.enTask.UpdateRawDataROI) == Control.enTaskState.Finished);
-                    job(form, control, folder);
-                }
-            }
-            finally
+                Columns = 4, Rows = 4, Duration = 3000000,
+                Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 10000) }
+            };
+            StandInMainWindow.Run(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), options, (form, control, file) =>
             {
-                Directory.Delete(folder, true);
-                if (kept != null)
-                {
-                    File.WriteAllBytes(appSettings, kept);
-                }
-                else if (appSettings != null)
-                {
-                    File.Delete(appSettings);
-                }
-            }
+                Pump(() => control.GetTaskState(Control.enTask.UpdateRawDataROI) == Control.enTaskState.Finished);
+                job(form, control, Path.GetDirectoryName(file));
+            });
         }
 
         /// <summary>The raw values of recording rec, electrode ch, from..to µs, as the file holds them.</summary>
@@ -241,10 +192,7 @@ namespace Cardio2DPlus.Tests
                 // the end of a drag over 1.2..1.8 s of recording 0 (PlotGestureTests drags one)
                 Handle(form, "OnPanelTabROESelectionEvtCutOutsChanged", new RawDataMultiROI.CutOutsChangedEventArgs(0, new[] { new CutOut(1.2, 1.8) }));
 
-                control.Analyzer.SendEvtError(Analyzer.enError.NoHeartbeats, false);
-                control.Analyzer.SendEvtError(Analyzer.enError.NoTWave, false);
-                control.Command(Control.enTask.ReAnalyze, Control.enCommand.Start);
-                Pump(() => control.GetTaskState(Control.enTask.ReAnalyze) == Control.enTaskState.Finished, 60000);
+                Analyze(control);
 
                 Assert.Equal(new List<int> { 0 }, control.Analyzer.Results.GetRecordingIDs());
                 // beats at 0.5, 1.5 and 2.5 s (plus the electrode's delay); the one at 1.5 s is cut out

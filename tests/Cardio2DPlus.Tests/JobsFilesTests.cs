@@ -8,6 +8,7 @@ using Branelor.CardioFileIO;
 using CardioInstruments;
 using RecordingStandIn;
 using Xunit;
+using static Cardio2DPlus.Tests.StandInMainWindow;
 
 namespace Cardio2DPlus.Tests
 {
@@ -16,54 +17,16 @@ namespace Cardio2DPlus.Tests
     {
         private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
-
         /// <summary>Runs a job on a 4 × 4 stand-in experiment (3 s without compound, 3 s with 1 nM) opened in the
         /// shown main window, as Program shows it. The folder's name holds "_backup" and the raw data
         /// extension (file names must not mind); the user's application settings are put back after.</summary>
         private static void Run(Action<MainForm, Control, string> job)
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension);
-            string appSettings = null;
-            byte[] kept = null;
-            try
+            StandInMainWindow.Run(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension), new Generator.Options
             {
-                string file = Generator.Write(folder, new Generator.Options
-                {
-                    FileName = "S" + Guid.NewGuid().ToString("N"), Columns = 4, Rows = 4, Duration = 3000000,
-                    Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }
-                });
-                using (MainForm form = new MainForm())
-                {
-                    Control control = Field<Control>(form, "control");
-                    // made by the installer (the README's start command here)
-                    Directory.CreateDirectory(control.SettingsPath);
-                    appSettings = control.ApplicationSettingsFile;
-                    kept = File.Exists(appSettings) ? File.ReadAllBytes(appSettings) : null;
-                    form.Show();
-                    control.OpenRawDataFile(file);
-                    job(form, control, file);
-                }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-                if (kept != null)
-                    File.WriteAllBytes(appSettings, kept);
-                else if (appSettings != null)
-                    File.Delete(appSettings);
-            }
-        }
-
-        private static void Analyze(Control control)
-        {
-            control.Analyzer.SendEvtError(Analyzer.enError.NoHeartbeats, false);
-            control.Analyzer.SendEvtError(Analyzer.enError.NoTWave, false);
-            control.Command(Control.enTask.ReAnalyze, Control.enCommand.Start);
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (control.GetTaskState(Control.enTask.ReAnalyze) != Control.enTaskState.Finished && watch.ElapsedMilliseconds < 60000)
-                Application.DoEvents();
-            Assert.Equal(Control.enTaskState.Finished, control.GetTaskState(Control.enTask.ReAnalyze));
+                FileName = "S" + Guid.NewGuid().ToString("N"), Columns = 4, Rows = 4, Duration = 3000000,
+                Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }
+            }, job);
         }
 
         /// <summary>Runs open, which shows a modal dialog titled caption; a timer hands that dialog to answer.</summary>

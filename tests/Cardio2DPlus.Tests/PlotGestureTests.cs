@@ -8,6 +8,7 @@ using CardioPlots;
 using CardioPlots.IOPlot;
 using CardioPlots.MEA;
 using Xunit;
+using static Cardio2DPlus.Tests.StandInMainWindow;
 
 namespace Cardio2DPlus.Tests
 {
@@ -25,11 +26,6 @@ namespace Cardio2DPlus.Tests
                 plot.graph.Refresh();
             }
             return c;
-        }
-
-        private static IEnumerable<T> All<T>(System.Windows.Forms.Control c)
-        {
-            return new[] { c }.Concat(c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(All<System.Windows.Forms.Control>)).OfType<T>();
         }
 
         /// <summary>Pixel of time stamp us (µs) in plot p, whatever unit its axis shows.</summary>
