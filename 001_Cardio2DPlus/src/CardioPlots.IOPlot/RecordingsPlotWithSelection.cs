@@ -9,7 +9,7 @@ namespace CardioPlots.IOPlot
     /// One row per recording: a check box that selects the recording for analysis and a
     /// RawDataMultiROI with the recording's raw data and cut-outs.
     /// </summary>
-    public class RecordingsPlotWithSelection : PanelToolStrip
+    public class RecordingsPlotWithSelection : RecordingRows<RawDataMultiROI>
     {
         public delegate void RecordingSelectionChangedEventHandler(object sender, RecordingSelectionChangedEventArgs e);
         public class RecordingSelectionChangedEventArgs : EventArgs
@@ -28,81 +28,29 @@ namespace CardioPlots.IOPlot
         /// <summary>Raised when the user adds, moves or removes a cut-out of a row.</summary>
         public event RawDataMultiROI.CutOutsChangedEventHandler EvtCutOutsChanged;
 
-        private readonly TableLayoutPanel table = new TableLayoutPanel();
         private readonly ToolStripLabel labelChannel = new ToolStripLabel();
-        private readonly Dictionary<int, CheckBox> checks = new Dictionary<int, CheckBox>();
-        private readonly Dictionary<int, RawDataMultiROI> plots = new Dictionary<int, RawDataMultiROI>();
-        private int[] recordingIDs = new int[0];
-        private long tick = 1;
-        private double factor = 1;
-        private long xMin = 0, xSpan = 1000000;
 
-        public RecordingsPlotWithSelection()
+        public RecordingsPlotWithSelection() : base(80)
         {
-            this.table.Dock = DockStyle.Fill;
-            this.table.ColumnCount = 2;
-            this.table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 80));
-            this.table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
-            this.Controls.Add(this.table);
             this.AddToolStripItem(this.AddToolStrip(DockStyle.Top, true), this.labelChannel, 0, 0);
         }
 
-        /// <summary>The recordings shown; setting it rebuilds the rows.</summary>
-        public int[] RecordingIDs
+        protected override RawDataMultiROI NewRow(int id, int row, CheckBox check)
         {
-            get { return this.recordingIDs; }
-            set
-            {
-                this.recordingIDs = value;
-                List<System.Windows.Forms.Control> old = this.table.Controls.Cast<System.Windows.Forms.Control>().ToList();
-                this.table.Controls.Clear();
-                old.ForEach(c => c.Dispose());
-                this.table.RowStyles.Clear();
-                this.table.RowCount = value.Length;
-                this.checks.Clear();
-                this.plots.Clear();
-                for (int i = 0; i < value.Length; i++)
-                {
-                    int id = value[i];
-                    CheckBox check = new CheckBox();
-                    check.Text = "Rec " + id;
-                    check.Dock = DockStyle.Fill;
-                    check.Click += (s, e) => this.EvtRecordingSelectionChanged?.Invoke(this, new RecordingSelectionChangedEventArgs(id, check.Checked));
-                    RawDataMultiROI plot = new RawDataMultiROI(new PropertyPlotRawData());
-                    plot.ToolStripVisible(false);
-                    plot.PlotLegend.Visible = false;
-                    plot.ID = id;
-                    plot.SetTick(this.tick);
-                    plot.SetSignal(this.factor);
-                    plot.XMin = this.xMin;
-                    plot.XSpan = this.xSpan;
-                    plot.AddTrace(id, check.Text, false, false, false);
-                    plot.EvtCutOutsChanged += (s, e) => this.EvtCutOutsChanged?.Invoke(this, e);
-                    this.checks[id] = check;
-                    this.plots[id] = plot;
-                    this.table.RowStyles.Add(new RowStyle(SizeType.Percent, 100f / value.Length));
-                    this.table.Controls.Add(check, 0, i);
-                    this.table.Controls.Add(plot, 1, i);
-                }
-            }
+            check.Click += (s, e) => this.EvtRecordingSelectionChanged?.Invoke(this, new RecordingSelectionChangedEventArgs(id, check.Checked));
+            RawDataMultiROI plot = new RawDataMultiROI(new PropertyPlotRawData());
+            plot.ToolStripVisible(false);
+            plot.PlotLegend.Visible = false;
+            plot.ID = id;
+            plot.AddTrace(id, check.Text, false, false, false);
+            plot.EvtCutOutsChanged += (s, e) => this.EvtCutOutsChanged?.Invoke(this, e);
+            return plot;
         }
 
         /// <summary>The displayed channel, shown as label.</summary>
         public int ChannelID
         {
             set { this.labelChannel.Text = "Channel " + value; }
-        }
-
-        public void SetTick(long tick)
-        {
-            this.tick = tick;
-            this.plots.Values.ToList().ForEach(p => p.SetTick(tick));
-        }
-
-        public void SetSignal(double conversionFactor)
-        {
-            this.factor = conversionFactor;
-            this.plots.Values.ToList().ForEach(p => p.SetSignal(conversionFactor));
         }
 
         /// <summary>The whole recording recID, from 0 µs.</summary>
@@ -122,42 +70,6 @@ namespace CardioPlots.IOPlot
             if (this.plots.TryGetValue(recID, out plot))
             {
                 plot.SetCutOuts(cutOuts);
-            }
-        }
-
-        public void SetSelected(int recID, bool selected)
-        {
-            CheckBox check;
-            if (this.checks.TryGetValue(recID, out check))
-            {
-                check.Checked = selected;
-            }
-        }
-
-        public void SetSelected(int[] recIDs, bool selected)
-        {
-            foreach (int recID in recIDs)
-            {
-                this.SetSelected(recID, selected);
-            }
-        }
-
-        /// <summary>X range of all rows in µs.</summary>
-        public long XMin
-        {
-            set
-            {
-                this.xMin = value;
-                this.plots.Values.ToList().ForEach(p => p.XMin = value);
-            }
-        }
-
-        public long XSpan
-        {
-            set
-            {
-                this.xSpan = value;
-                this.plots.Values.ToList().ForEach(p => p.XSpan = value);
             }
         }
 
