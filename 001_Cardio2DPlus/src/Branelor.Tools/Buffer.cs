@@ -204,7 +204,7 @@ namespace Branelor.Tools
     public int Max()
     {
       lock (sync) {
-        return data.Keys.SelectMany(ch => data[ch].Take((int)filled[ch])).DefaultIfEmpty().Max();
+        return Filled().Max();
       }
     }
 
@@ -212,8 +212,14 @@ namespace Branelor.Tools
     public int Min()
     {
       lock (sync) {
-        return data.Keys.SelectMany(ch => data[ch].Take((int)filled[ch])).DefaultIfEmpty().Min();
+        return Filled().Min();
       }
+    }
+
+    /// <summary>Every filled sample of every channel, a single 0 when there is none; call under sync.</summary>
+    private IEnumerable<int> Filled()
+    {
+      return data.Keys.SelectMany(ch => data[ch].Take((int)filled[ch])).DefaultIfEmpty();
     }
   }
 }
