@@ -3136,10 +3136,10 @@ namespace Cardio2DPlus
             {
                 System.IO.File.Copy(mainFile, filePath);
             }
-            string avgFile = mainFile.Replace(Branelor.CardioFileIO.ResultsFile.Extension, Branelor.CardioFileIO.AverageFile.Extension);
+            string avgFile = System.IO.Path.ChangeExtension(mainFile, Branelor.CardioFileIO.AverageFile.Extension);
             if (System.IO.File.Exists(avgFile))
             {
-                System.IO.File.Copy(avgFile, filePath.Replace(Branelor.CardioFileIO.ResultsFile.Extension, Branelor.CardioFileIO.AverageFile.Extension));
+                System.IO.File.Copy(avgFile, System.IO.Path.ChangeExtension(filePath, Branelor.CardioFileIO.AverageFile.Extension));
             }
 
             // The results are saved before DisplaySettings, which reloads the settings tree from

@@ -172,9 +172,12 @@ namespace Cardio2DPlus.Tests
         [Fact]
         public void SavedResultsReadBackAndAManualQTSurvivesReAnalysis()
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "." + ResultsFile.Extension);
+            // a folder whose name holds the extension: the average file goes beside the results file, not elsewhere
+            string folder = Path.Combine(Path.GetTempPath(), ResultsFile.Extension + Guid.NewGuid());
+            string file = Path.Combine(folder, "results." + ResultsFile.Extension);
             try
             {
+                Directory.CreateDirectory(folder);
                 SettingsMEA settings = Settings();
                 settings.GUID = Guid.NewGuid();
                 settings.MEA.ElectrodeDistance = 100;
@@ -210,8 +213,7 @@ namespace Cardio2DPlus.Tests
             }
             finally
             {
-                File.Delete(file);
-                File.Delete(file.Replace(ResultsFile.Extension, AverageFile.Extension));
+                Directory.Delete(folder, true);
             }
         }
 

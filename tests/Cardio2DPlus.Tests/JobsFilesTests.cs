@@ -18,11 +18,11 @@ namespace Cardio2DPlus.Tests
         private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
 
         /// <summary>Runs a job on a 4 × 4 stand-in experiment (3 s without compound, 3 s with 1 nM) opened in the
-        /// shown main window, as Program shows it. The folder's name holds "_backup" and the raw data
-        /// extension (file names must not mind); the user's application settings are put back after.</summary>
+        /// shown main window, as Program shows it. The folder's name holds "_backup", the raw data and the
+        /// results extensions (file names must not mind); the user's application settings are put back after.</summary>
         private static void Run(Action<MainForm, Control, string> job)
         {
-            StandInMainWindow.Run(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension), new Generator.Options
+            StandInMainWindow.Run(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_backup." + RawDataFile.Extension + "_" + ResultsFile.Extension), new Generator.Options
             {
                 FileName = "S" + Guid.NewGuid().ToString("N"), Columns = 4, Rows = 4, Duration = 3000000,
                 Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }

@@ -188,7 +188,7 @@ namespace Branelor.CardioFileIO
 
     private static string AverageFileName(string fileName)
     {
-      return fileName.Replace(ResultsFile.Extension, AverageFile.Extension);
+      return System.IO.Path.ChangeExtension(fileName, AverageFile.Extension);
     }
 
     #region CSV exports
