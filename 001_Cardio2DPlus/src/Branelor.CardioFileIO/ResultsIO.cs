@@ -297,13 +297,14 @@ namespace Branelor.CardioFileIO
       return items.Any() ? items.Average(value) : double.NaN;
     }
 
-    private NaPeak2DPath Path(int recordingID, NaPeak2D naPeak2D)
+    /// <summary>The propagation path of a 2D heartbeat with its recording's path settings.</summary>
+    internal NaPeak2DPath Path(int recordingID, NaPeak2D naPeak2D)
     {
       PropertyAnalyzeRecording p = settings.Analyze.GetRecording(recordingID);
       return new NaPeak2DPath(naPeak2D, p.PropagationPath, p.PropagationPathElectrodeIDs, settings.MEA);
     }
 
-    private string ChannelName(int chID)
+    internal string ChannelName(int chID)
     {
       return settings.MEA.Channels.ContainsKey(chID) ? settings.MEA.Channels[chID].Name : chID.ToString(inv);
     }

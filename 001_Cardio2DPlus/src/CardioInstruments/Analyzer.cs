@@ -101,7 +101,7 @@ namespace CardioInstruments
         int chID = detector.Key;
         detector.Value.Flush();
         if (detector.Value.Beats == 0)
-          noBeats.Add(Name(chID));
+          noBeats.Add(Results.ChannelName(chID));
         Results.Average average = detector.Value.GetAverage(chID);
         if (average == null)
           continue;
@@ -119,7 +119,7 @@ namespace CardioInstruments
             qt.TAmplitude = average.Mean[pos];
         }
         if (qt.TTimeStamp < 0)
-          noT.Add(Name(chID));
+          noT.Add(Results.ChannelName(chID));
         Results.SetQTFromAverage(rec, chID, qt);
         EvtTDetectionInAverage?.Invoke(this, new QTDetectionInAverageEventArgs(rec, new TDetectionAverage(chID, qt)));
       }
@@ -128,7 +128,7 @@ namespace CardioInstruments
       List<NaPeak2D> naPeaks2D = NaPeak2D.Group(naPeaks, settings.MEA, p.PropagationTimeMax, p.MinimumClusterChannels);
       Results.SetNaPeaks2D(rec, naPeaks2D);
       foreach (NaPeak2D naPeak2D in naPeaks2D)
-        EvtPath?.Invoke(this, new PathEventArgs(rec, new NaPeak2DPath(naPeak2D, p.PropagationPath, p.PropagationPathElectrodeIDs, settings.MEA)));
+        EvtPath?.Invoke(this, new PathEventArgs(rec, Results.Path(rec, naPeak2D)));
       detectors.Clear();
       recordingID = -1;
 
@@ -145,9 +145,8 @@ namespace CardioInstruments
       EvtState?.Invoke(this, new StateEventArgs(enTask.AnalyzePropagation, enTaskState.Running));
       foreach (int rec in Results.GetRecordingIDs())
       {
-        PropertyAnalyzeRecording p = settings.Analyze.GetRecording(rec);
         foreach (NaPeak2D naPeak2D in Results.GetNaPeaks2D(rec))
-          EvtPath?.Invoke(this, new PathEventArgs(rec, new NaPeak2DPath(naPeak2D, p.PropagationPath, p.PropagationPathElectrodeIDs, settings.MEA)));
+          EvtPath?.Invoke(this, new PathEventArgs(rec, Results.Path(rec, naPeak2D)));
       }
       EvtState?.Invoke(this, new StateEventArgs(enTask.AnalyzePropagation, enTaskState.Finished));
     }
@@ -223,11 +222,6 @@ namespace CardioInstruments
       bool enabled;
       if (!errorEnabled.TryGetValue(error, out enabled) || enabled)
         EvtError?.Invoke(this, new ErrorEventArgs(error, message));
-    }
-
-    private string Name(int chID)
-    {
-      return settings.MEA.Channels.ContainsKey(chID) ? settings.MEA.Channels[chID].Name : chID.ToString();
     }
 
     #endregion
