@@ -411,10 +411,7 @@ namespace CardioPlots.IOPlot
             if (this.RangeY(ref min, ref max))
             {
                 double margin = max > min ? (max - min) * 0.05 : Math.Max(Math.Abs(max) * 0.05, 1);
-                this.yMin = min - margin;
-                this.ySpan = max - min + 2 * margin;
-                this.yFixed = true;
-                this.Changed();
+                this.SetY(min - margin, max - min + 2 * margin);
             }
         }
 
@@ -783,6 +780,24 @@ namespace CardioPlots.IOPlot
             return Math.Abs(this.Pixel(x) - px) <= 4;
         }
 
+        /// <summary>The cursor the user can grab at pixel column px; None where there is none.</summary>
+        private enDrag CursorAt(int px)
+        {
+            if (this.BRANELORCursorEnabled && this.showCursorX && this.Near(this.propRaw.CursorXTimeStamp, px))
+            {
+                return enDrag.CursorX;
+            }
+            if (this.BRANELORCursorEnabled && this.showCursorXInterval && this.Near(this.propRaw.CursorXIntervalTimeStamp1, px))
+            {
+                return enDrag.Left;
+            }
+            if (this.BRANELORCursorEnabled && this.showCursorXInterval && this.Near(this.propRaw.CursorXIntervalTimeStamp2, px))
+            {
+                return enDrag.Right;
+            }
+            return enDrag.None;
+        }
+
         internal bool PlotMouseDown(MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Left || System.Windows.Forms.Control.ModifierKeys != Keys.None || !this.pane.Chart.Rect.Contains(e.Location))
@@ -790,22 +805,10 @@ namespace CardioPlots.IOPlot
                 return false;
             }
             this.downAt = e.Location;
-            this.drag = enDrag.Click;
-            if (this.BRANELORCursorEnabled && this.showCursorX && this.Near(this.propRaw.CursorXTimeStamp, e.X))
+            this.drag = this.CursorAt(e.X);
+            if (this.drag == enDrag.None)
             {
-                this.drag = enDrag.CursorX;
-            }
-            else if (this.BRANELORCursorEnabled && this.showCursorXInterval && this.Near(this.propRaw.CursorXIntervalTimeStamp1, e.X))
-            {
-                this.drag = enDrag.Left;
-            }
-            else if (this.BRANELORCursorEnabled && this.showCursorXInterval && this.Near(this.propRaw.CursorXIntervalTimeStamp2, e.X))
-            {
-                this.drag = enDrag.Right;
-            }
-            else if (this.OnPlotDragStart(this.ToX(e.X), e.X))
-            {
-                this.drag = enDrag.Plot;
+                this.drag = this.OnPlotDragStart(this.ToX(e.X), e.X) ? enDrag.Plot : enDrag.Click;
             }
             return true;
         }
@@ -814,7 +817,7 @@ namespace CardioPlots.IOPlot
         {
             if (this.drag == enDrag.None)
             {
-                bool onCursor = this.BRANELORCursorEnabled && ((this.showCursorX && this.Near(this.propRaw.CursorXTimeStamp, e.X)) || (this.showCursorXInterval && (this.Near(this.propRaw.CursorXIntervalTimeStamp1, e.X) || this.Near(this.propRaw.CursorXIntervalTimeStamp2, e.X))));
+                bool onCursor = this.CursorAt(e.X) != enDrag.None;
                 this.graph.Cursor = onCursor ? Cursors.SizeWE : Cursors.Default;
                 return onCursor;
             }
