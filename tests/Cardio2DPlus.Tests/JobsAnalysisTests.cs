@@ -22,8 +22,6 @@ namespace Cardio2DPlus.Tests
     /// <summary>The analysis, heartbeat, averager and QT jobs of the main window, on a stand-in recording.</summary>
     public class JobsAnalysisTests
     {
-        private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
-
         /// <summary>The points (x, y as shown) of trace id of a plot.</summary>
         private static List<(long X, double Y)> Points(PanelIocomp plot, int id)
         {

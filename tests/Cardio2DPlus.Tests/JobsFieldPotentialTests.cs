@@ -21,7 +21,6 @@ namespace Cardio2DPlus.Tests
     /// <summary>The field-potential and ROE jobs of the main window, on a stand-in recording.</summary>
     public class JobsFieldPotentialTests
     {
-        private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
         private const long tick = 100;
 
         private static ToolStripItem Button(System.Windows.Forms.Control panel, string text)
@@ -139,22 +138,11 @@ namespace Cardio2DPlus.Tests
                 zoom.SetCursorXInterval(0, 900000, true);
                 All<ToolStrip>(zoom).SelectMany(s => s.Items.OfType<ToolStripComboBox>()).Last().SelectedItem = "10 ms";
                 string avi = Path.Combine(folder, "fp.avi");
-                Form recorder = null;
-                using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+                Answer("Record Field Potential Movie", recorder =>
                 {
-                    timer.Tick += (s, e) =>
-                    {
-                        recorder = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Record Field Potential Movie" && f.Visible);
-                        if (recorder != null)
-                        {
-                            timer.Stop();
-                            Field<TextBox>(recorder, "textBoxFileName").Text = avi;
-                            All<System.Windows.Forms.Button>(recorder).Single(b => b.Text == "OK").PerformClick();
-                        }
-                    };
-                    timer.Start();
-                    Button(map, "Record Movie").PerformClick();
-                }
+                    Field<TextBox>(recorder, "textBoxFileName").Text = avi;
+                    All<System.Windows.Forms.Button>(recorder).Single(b => b.Text == "OK").PerformClick();
+                }, () => Button(map, "Record Movie").PerformClick());
                 Assert.True(control.MovieRecorderFP.IsRecording);
 
                 int maps = 0;

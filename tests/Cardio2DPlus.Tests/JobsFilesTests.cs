@@ -15,8 +15,6 @@ namespace Cardio2DPlus.Tests
     /// <summary>The file jobs of the main window: open, refuse, save with backups, reopen, export, About.</summary>
     public class JobsFilesTests
     {
-        private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
-
         /// <summary>Runs a job on a 4 × 4 stand-in experiment (3 s without compound, 3 s with 1 nM) opened in the
         /// shown main window, as Program shows it. The folder's name holds "_backup", the raw data and the
         /// results extensions (file names must not mind); the user's application settings are put back after.</summary>
@@ -27,27 +25,6 @@ namespace Cardio2DPlus.Tests
                 FileName = "S" + Guid.NewGuid().ToString("N"), Columns = 4, Rows = 4, Duration = 3000000,
                 Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0), new Generator.Recording(enRecordingType.micro_gal, 1000) }
             }, job);
-        }
-
-        /// <summary>Runs open, which shows a modal dialog titled caption; a timer hands that dialog to answer.</summary>
-        private static void Answer(string caption, Action<Form> answer, Action open)
-        {
-            Form shown = null;
-            using (Timer timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption && f.Visible);
-                    if (shown != null)
-                    {
-                        timer.Stop();
-                        answer(shown);
-                    }
-                };
-                timer.Start();
-                open();
-            }
-            Assert.NotNull(shown);
         }
 
         /// <summary>Jobs 1 and 2: the five tabs, the settings tree and the recording list fill; a settings

@@ -14,7 +14,7 @@ namespace Cardio2DPlus.Tests
     /// main window, the message loop pumped while a task runs, and reflection on the forms' members.</summary>
     internal static class StandInMainWindow
     {
-        private const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
+        internal const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Instance;
 
         internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, any).GetValue(o);
 
@@ -40,6 +40,27 @@ namespace Cardio2DPlus.Tests
                 Thread.Sleep(1);
             }
             Assert.True(done());
+        }
+
+        /// <summary>Runs open, which shows a modal dialog titled caption; a timer hands that dialog to answer.</summary>
+        internal static void Answer(string caption, Action<Form> answer, Action open)
+        {
+            Form shown = null;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption && f.Visible);
+                    if (shown != null)
+                    {
+                        timer.Stop();
+                        answer(shown);
+                    }
+                };
+                timer.Start();
+                open();
+            }
+            Assert.NotNull(shown);
         }
 
         /// <summary>Writes the stand-in experiment into folder, opens it in a shown main window as Program
