@@ -76,6 +76,10 @@ namespace Cardio2DPlus.Tests
             Assert.Single(raised);
             roi.NotifyCursorChange();
             Assert.Equal((100000.0, 200000.0), raised[1]);
+            // let go past the plot's end (2 s), the edge stands at the end
+            roi.BRANELORCursorEnabled = true;
+            Drag(roi.graph, Px(roi, 200000), Px(roi, 2600000), Py(roi));
+            Assert.Equal((100000.0, 2000000.0), raised[2]);
         }
 
         [Fact]
@@ -198,10 +202,13 @@ namespace Cardio2DPlus.Tests
             Drag(row.graph, Px(row, 300000), Px(row, 350000), Py(row));
             Assert.Equal(5, raised.Single().Item1);
             Assert.InRange(raised[0].Item2, 350000 - 2 * UsPerPixel(row), 350000 + 2 * UsPerPixel(row));
+            // let go past the plot's right edge (500 ms), the marker stands at the edge
+            Drag(row.graph, Px(row, raised[0].Item2), Px(row, 556000), Py(row));
+            Assert.Equal((5, 500000L), raised[1]);
 
             qt.Notify = false;
-            Drag(row.graph, Px(row, 350000), Px(row, 200000), Py(row));
-            Assert.Single(raised);
+            Drag(row.graph, Px(row, 500000), Px(row, 200000), Py(row));
+            Assert.Equal(2, raised.Count);
         }
 
         [Fact]

@@ -775,6 +775,12 @@ namespace CardioPlots.IOPlot
         {
         }
 
+        /// <summary>x held within the shown X range, where a dragged cursor stays.</summary>
+        private double InView(double x)
+        {
+            return Math.Min(Math.Max(x, this.XMin), this.XMin + this.XSpan);
+        }
+
         private bool Near(long x, int px)
         {
             return Math.Abs(this.Pixel(x) - px) <= 4;
@@ -822,7 +828,7 @@ namespace CardioPlots.IOPlot
                 return onCursor;
             }
             double dragX = this.ToX(e.X);
-            long x = (long)Math.Round(dragX);
+            long x = (long)Math.Round(this.InView(dragX));
             switch (this.drag)
             {
                 case enDrag.CursorX:
@@ -855,7 +861,7 @@ namespace CardioPlots.IOPlot
             double x = this.ToX(e.X);
             if (d == enDrag.CursorX)
             {
-                this.RaiseCursorX(x);
+                this.RaiseCursorX(this.InView(x));
             }
             else if (d == enDrag.Left || d == enDrag.Right)
             {
