@@ -85,6 +85,20 @@ namespace Cardio2DPlus.Tests
                 int first = control.Settings.MEA.GetTopLeftRecordAndProcessChID();
                 PropertyChannel other = control.Settings.MEA.Channels.Values.Last();
 
+                // the ROI moved past the zoomed view (0..1 s) takes the cursor (0.5 s) and the movie
+                // interval (0.4..0.6 s) to their place in the new view
+                PanelColorMap map = Field<PanelColorMap>(form, "panelTabFPColorMap");
+                roi.SetCursorXInterval(2000000, 3000000, true);
+                Pump(() => control.GetTaskState(Control.enTask.UpdateRawDataROI) == Control.enTaskState.Finished);
+                Pump(() => map.InteractivePictureBox.TimeStamp == 2500000);
+                long frame = -1;
+                control.MapCreatorFP.EvtNewMap += (s, e) => Interlocked.CompareExchange(ref frame, e.TimeStamp, -1);
+                Button(zoom, "Start Movie").PerformClick();
+                Pump(() => Interlocked.Read(ref frame) >= 0);
+                Button(zoom, "Stop").PerformClick();
+                Pump(() => control.GetTaskState(Control.enTask.CreateFPMovie) == Control.enTaskState.Finished);
+                Assert.InRange(frame, 2400000, 2600000);
+
                 // the end of the user's drag of the ROI edges (PlotGestureTests drags one)
                 roi.SetCursorXInterval(500000, 2000000, true);
                 Pump(() => control.GetTaskState(Control.enTask.UpdateRawDataROI) == Control.enTaskState.Finished);

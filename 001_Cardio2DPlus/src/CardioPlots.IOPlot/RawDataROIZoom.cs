@@ -47,7 +47,7 @@ namespace CardioPlots.IOPlot
             });
             this.AddButton("Go to Cursor", "Centre the view on the cursor", () =>
             {
-                this.XMin = this.Limit(this.propRaw.CursorXTimeStamp - this.XSpan / 2);
+                base.XMin = this.Limit(this.propRaw.CursorXTimeStamp - this.XSpan / 2);
                 this.Raise(enCommand.MoveDisplayToCursorXPosition, 0);
             });
             this.buttonStart = this.AddButton("Start Movie", "Play the interval as a movie", () =>
@@ -64,6 +64,41 @@ namespace CardioPlots.IOPlot
             this.buttonStop = this.AddButton("Stop", "Stop the movie", () => this.Raise(enCommand.StopMovie, 0));
             this.comboSampleInterval = this.AddCombo(new string[0], null, "Movie sample interval", s => this.Raise(enCommand.SetSampleInterval, Branelor.Tools.Convert.Time(s)));
             this.SetMovieRunning(false);
+        }
+
+        /// <summary>
+        /// X range in µs as the program sets it (the ROI): a cursor or interval outside the new range
+        /// is brought into it at the place it held in the old view. The user's panning, zooming and
+        /// Go to Cursor set the base range and leave the cursors where they are.
+        /// </summary>
+        public new long XMin
+        {
+            get { return base.XMin; }
+            set { this.SetXRange(value, base.XSpan); }
+        }
+
+        public new long XSpan
+        {
+            get { return base.XSpan; }
+            set { this.SetXRange(base.XMin, value); }
+        }
+
+        private void SetXRange(long min, long span)
+        {
+            long oldMin = base.XMin, oldSpan = base.XSpan;
+            base.XMin = min;
+            base.XSpan = span;
+            span = base.XSpan;
+            Func<long, bool> inside = x => x >= min && x <= min + span;
+            Func<long, long> place = x => min + (long)Math.Round(Math.Min(Math.Max(x - oldMin, 0), oldSpan) * (double)span / oldSpan);
+            if (!inside(this.propRaw.CursorXTimeStamp))
+            {
+                this.SetCursorX(place(this.propRaw.CursorXTimeStamp), false);
+            }
+            if (!inside(this.propRaw.CursorXIntervalTimeStamp1) || !inside(this.propRaw.CursorXIntervalTimeStamp2))
+            {
+                this.SetCursorXInterval(place(this.propRaw.CursorXIntervalTimeStamp1), place(this.propRaw.CursorXIntervalTimeStamp2), false);
+            }
         }
 
         private void Raise(enCommand command, long sampleInterval)
