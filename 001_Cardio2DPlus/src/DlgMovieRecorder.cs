@@ -23,6 +23,7 @@ namespace Cardio2DPlus
             this.settings = settings;
             this.Text = "Record " + title + " Movie";
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.StartPosition = FormStartPosition.Manual;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.ShowInTaskbar = false;

@@ -22,6 +22,7 @@ namespace IxvoVex {
             this.property = property;
             this.Text = title + " Map";
             this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+            this.StartPosition = FormStartPosition.Manual;
             this.ShowInTaskbar = false;
             this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
