@@ -994,9 +994,12 @@ namespace Cardio2DPlus
 
         protected override void OnClosing(CancelEventArgs e)
         {
-            // The form cannot close while re-analysis runs.
+            // The form cannot close while re-analysis runs; once it closes, however it was closed,
+            // events raised by control no longer reach it.
             e.Cancel = analyzing;
             base.OnClosing(e);
+            if (!e.Cancel)
+                UnSubscribe();
         }
 
         protected override void Dispose(bool disposing)

@@ -359,7 +359,7 @@ namespace Cardio2DPlus
             this.propTabAveragerMEARawData = new CardioPlots.MEA.PropertyPanelRawData();
             this.propTabAveragerMEARawData.ShowYAxisControl = true;
             this.propTabAveragerMEARawData.ViewPadding = new Padding(30);
-            this.panelTabAveragerMEARawData = new CardioPlots.MEA.PanelRawData(this.propTabFPMEARawData);
+            this.panelTabAveragerMEARawData = new CardioPlots.MEA.PanelRawData(this.propTabAveragerMEARawData);
             this.panelTabAveragerMEARawData.EvtChannelClicked += new CardioPlots.MEA.PanelRawData.ChannelClickedEventHandler(this.OnPanelTabAveragerMEARawDataEvtChannelClicked);
             this.panelTabAveragerMEARawData.MultibleSelection = true;
 
@@ -798,8 +798,9 @@ namespace Cardio2DPlus
             control.Analyzer.EvtTDetectionInAverage += new CardioInstruments.Analyzer.QTDetectionInAverageEventHandler(this.OnAnalyzerEvtTDetectionInAverage);
             control.Analyzer.EvtTDetectionInRawData += new CardioInstruments.Analyzer.QTDetectionInRawDataEventHandler(this.OnAnalyzerEvtTDetectionInRawData);
 
-            // The playback timer is a System.Timers.Timer, so its handler runs off the UI thread
-            // and does not marshal through Invoke.
+            // The playback timer is a System.Timers.Timer; its synchronizing object runs the handler
+            // on the UI thread, where Next and Previous change the same index.
+            this.timerPlayback.SynchronizingObject = this;
             this.timerPlayback.Elapsed += new System.Timers.ElapsedEventHandler(this.OnTimerPlaybackElapsed);
         }
 
@@ -1081,12 +1082,12 @@ namespace Cardio2DPlus
                     {
                         List<int> data = new List<int>();
                         // The MEA overview is drawn starting at left, which can be negative. One
-                        // zero is prepended per unit of -left so the buffer data lines up after
-                        // it; left -2000 adds 2000 zeros. The zoomed plot gets the unpadded data,
-                        // with control.Buffer.From as its start.
+                        // zero is prepended per sample of -left so the buffer data lines up after
+                        // it; left -2000 with a tick of 100 adds 20 zeros. The zoomed plot gets the
+                        // unpadded data, with control.Buffer.From as its start.
                         if (left < 0)
                         {
-                            data.AddRange(new int[-left]);
+                            data.AddRange(new int[-left / control.Settings.DataSource.Tick]);
                         }
                         data.AddRange(control.Buffer.Get(chIDs[i]));
                         this.panelTabFPMEARawData.NewRawDataSegment(chIDs[i], data.ToArray());
@@ -1237,7 +1238,8 @@ namespace Cardio2DPlus
             // Both values start at long.MinValue, so the loop picks the largest pre-beat and
             // post-beat intervals among the micro_gal recordings. The two maxima may come from
             // different recordings. Example: pre 50000 and 80000, post 500000 and 450000 give XMin
-            // -80000 and XSpan 580000 for the recording overlay and the QT plot.
+            // -80000 and XSpan 580000 for the recording overlay and the QT plot. Without any
+            // micro_gal recording, the displayed recording's window is taken.
             long maxPreHBInterval = long.MinValue;
             long maxPostHBInterval = long.MinValue;
             foreach (int recID in control.Settings.Experiment.RecordingIDs)
@@ -1253,6 +1255,11 @@ namespace Cardio2DPlus
                         maxPostHBInterval = control.Settings.Analyze.GetRecording(recID).AveragePostHBInterval;
                     }
                 }
+            }
+            if (maxPreHBInterval == long.MinValue)
+            {
+                maxPreHBInterval = control.Settings.Analyze.GetRecording(this.DisplayRecordingID).AveragePreHBInterval;
+                maxPostHBInterval = control.Settings.Analyze.GetRecording(this.DisplayRecordingID).AveragePostHBInterval;
             }
             // The averager MEA plot and channel overlay use only the displayed recording's window.
             // Pre 50000 and post 500000 give XMin -50000 and XSpan 550000.
@@ -1370,6 +1377,7 @@ namespace Cardio2DPlus
             if (this.InvokeRequired)
             {
                 Invoke(new Delegate_OnSettingsAnalyzeRecording_EvtPropagationPath(this.OnAnalyzeEvtPropertyAnalyzeRecordingChanged), sender, e);
+                return;
             }
 
             // The map selection is updated only when the path, or all values, of the displayed
@@ -1722,8 +1730,8 @@ namespace Cardio2DPlus
         {
             // Playback steps through the NaPeak2D events and wraps to the first after the last;
             // with 5 events, index 4 goes back to 0. With no events the index stays 0 and a
-            // snapshot is still requested. This runs on a thread-pool thread (System.Timers.Timer)
-            // and touches no form control, only the index and control.
+            // snapshot is still requested. This runs on the UI thread (the timer's synchronizing
+            // object) and touches no form control, only the index and control.
             if (displayNaPeak2DIndex < control.Analyzer.GetNaPeak2DCount(displayRecordingID) - 1)
             {
                 displayNaPeak2DIndex++;

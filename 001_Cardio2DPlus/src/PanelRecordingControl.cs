@@ -82,9 +82,10 @@ namespace Cardio2DPlus
         for (int i = 0; i < value.Count; ++i) {
           comboBoxRecording.Items.Add(value[i]);
         }
-        // Requires a non-empty list: an empty value throws on value[0] before notify is set back
-        // to true, which leaves later selections silent.
-        comboBoxRecording.SelectedItem = value[0];
+        // An empty list leaves nothing selected.
+        if (value.Count > 0) {
+          comboBoxRecording.SelectedItem = value[0];
+        }
         notify = true;
       }
     }
@@ -177,6 +178,9 @@ namespace Cardio2DPlus
       // adjust strings output in labels
       if (rawDataFileName != null) {
         labelRawDataFileName.Text = Branelor.FormsTools.StringTools.PathShorten(rawDataFileName, labelRawDataFileName.Width, labelRawDataFileName.Font);
+      }
+      if (resultFileName != null) {
+        labelResultFileName.Text = Branelor.FormsTools.StringTools.PathShorten(resultFileName, labelResultFileName.Width, labelResultFileName.Font);
       }
     }
   } // class PanelRecordingControl

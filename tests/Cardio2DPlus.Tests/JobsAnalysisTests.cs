@@ -94,6 +94,11 @@ namespace Cardio2DPlus.Tests
                         Assert.Equal(3501, control.Analyzer.Results.GetAverage(rec, control.Settings.MEA.ProcessDataChIDs[0]).Mean.Length);
                     Handle(dlg, "OnButtonCloseClick", EventArgs.Empty);
                 }
+                // closed from its title bar: a later run no longer reaches the disposed dialog
+                var closed = new DlgAnalyze(control);
+                closed.Show();
+                closed.Close();
+                Analyze(control);
             }, false);
         }
 
@@ -190,6 +195,19 @@ namespace Cardio2DPlus.Tests
                 Assert.Equal(new long[] { 1000, 100000 }, Points(doseResponse, 0).Select(p => p.X));
                 Assert.Equal(350, Points(doseResponse, 0)[0].Y, 6);
                 Assert.Equal(t100 / 1000.0, Points(doseResponse, 0)[1].Y, 6);
+            });
+        }
+
+        [Fact]
+        public void WithoutADosedRecordingTheOverlayAndQTPlotTakeTheShownRecordingsWindow()
+        {
+            var options = new Generator.Options { Columns = 4, Rows = 4, Duration = 1000000, Recordings = new List<Generator.Recording> { new Generator.Recording(enRecordingType.Control, 0) } };
+            StandInMainWindow.Run(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), options, (form, control, file) =>
+            {
+                RecordingOverlay overlay = Field<RecordingOverlay>(form, "panelTabAveragerRecordingOverlay");
+                RecordingsPlotWithDetection qt = Field<RecordingsPlotWithDetection>(form, "panelTabQTRecordingsPlot");
+                Assert.Equal((-50000L, 550000L), (overlay.XMin, overlay.XSpan));
+                Assert.Equal((-50000L, 550000L), (qt.XMin, qt.XSpan));
             });
         }
     }
