@@ -105,10 +105,10 @@ namespace Branelor.DataInterface
         /// - The Pin parameter contains the 0P2100 pin number.
         /// </summary>
         [YAXErrorIfMissed(YAXExceptionTypes.Warning)]
-        public MeaLayout MeaLayoutElectrode {  set { meaLayoutElectrode = value; } }
+        public MeaLayout MeaLayoutElectrode { get { return meaLayoutElectrode; } set { meaLayoutElectrode = value; } }
         /// <summary>
-        /// The electrode layout has only a setter in public, so YAXLib can fill it when loading
-        /// while other code reads it through this internal getter.
+        /// The electrode layout has a public getter and setter, so YAXLib writes it and fills it
+        /// when loading; other code reads it through this internal getter.
         /// </summary>
         internal MeaLayout GetElectrodeLayout() { return meaLayoutElectrode; }
 
@@ -119,10 +119,10 @@ namespace Branelor.DataInterface
         /// - The Pin parameter contains the 0P2100
         /// </summary>
         [YAXErrorIfMissed(YAXExceptionTypes.Warning)]
-        public MeaLayout MeaLayoutAnalog {  set { meaLayoutAnalog = value; } }
+        public MeaLayout MeaLayoutAnalog { get { return meaLayoutAnalog; } set { meaLayoutAnalog = value; } }
         /// <summary>
-        /// The analog layout is exposed like the electrode layout: it is set publicly and read only
-        /// through this internal getter.
+        /// The analog layout is exposed like the electrode layout: YAXLib writes and reads it through
+        /// the public property, other code through this internal getter.
         /// </summary>
         internal MeaLayout GetAnalogLayout() { return meaLayoutAnalog; }
 
@@ -133,9 +133,10 @@ namespace Branelor.DataInterface
         /// - The Pin parameter contains the 0P2100 pin number.
         /// </summary>
         [YAXErrorIfMissed(YAXExceptionTypes.Warning)]
-        public MeaLayout MeaLayoutDigital {  set { meaLayoutDigital = value; } }
+        public MeaLayout MeaLayoutDigital { get { return meaLayoutDigital; } set { meaLayoutDigital = value; } }
         /// <summary>
-        /// The digital layout is also set publicly and read only through this internal getter.
+        /// The digital layout is also written and read by YAXLib through the public property, and by
+        /// other code through this internal getter.
         /// </summary>
         internal MeaLayout GetDigitalLayout() { return meaLayoutDigital; }
 
@@ -216,7 +217,7 @@ namespace Branelor.DataInterface
         /// calculated time offset for property DateTimeFirstRecordedData
         /// </summary>
         [YAXDontSerialize]
-        public DateTime DateTimeFirstRecordedData { get { return DateTimeRecorderStart + new TimeSpan(TimeOffsetFirstRecordedData * 10); } }
+        public DateTime DateTimeFirstRecordedData { get { return DateTimeRecorderStart + new TimeSpan(TimeOffsetFirstRecordedData); } }
         /// <summary>
         /// calculated duration
         /// </summary>
@@ -231,7 +232,7 @@ namespace Branelor.DataInterface
         /// calculated time offset for property DateTimeLastRecordedData
         /// </summary>
         [YAXDontSerialize]
-        public DateTime DateTimeLastRecordedData { get { return DateTimeRecorderStart + new TimeSpan(TimeOffsetLastRecordedData * 10); } }
+        public DateTime DateTimeLastRecordedData { get { return DateTimeRecorderStart + new TimeSpan(TimeOffsetLastRecordedData); } }
 
         public string SwVersion { get { return swVersion; } set { swVersion = value; } }
         public string DataSource { get { return dataSource; } set { dataSource = value; } }

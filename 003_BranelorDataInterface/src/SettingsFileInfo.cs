@@ -370,7 +370,7 @@ namespace Branelor.DataInterface
         /// <summary>Valid only for MultiLayer files. Describes if a ThirdPartyVendor was used.</summary>
         string _thirdPartyVendor;
 
-        /// <summary>recording duration in ms</summary>
+        /// <summary>recording duration in 100 ns ticks</summary>
         long _recordingDuration;
 
         /// <summary>
@@ -1906,16 +1906,16 @@ namespace Branelor.DataInterface
                     int h = 0;
                     int m = 0;
                     int s = 0;
-                    // The value is passed as the milliseconds argument, so RecordingDuration is
-                    // divided by 1000 and read as milliseconds; TimeSpan normalizes overflowing
+                    // The value is passed as the milliseconds argument, so RecordingDuration, in
+                    // 100 ns ticks, is divided by 10000; TimeSpan normalizes overflowing
                     // milliseconds into seconds, minutes and hours.
-                    int ms = (int)(this.RecordingDuration / 1000);
+                    int ms = (int)(this.RecordingDuration / 10000);
 
                     TimeSpan t = new TimeSpan(d, h, m, s, ms);
 
-                    // Only Hours, Minutes and Seconds are printed, so any whole days in the span
-                    // are dropped; a span of 25 hours shows as "01:00:00".
-                    return string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
+                    // Whole days are counted into the hours, so a span of 25 hours shows as
+                    // "25:00:00".
+                    return string.Format("{0:D2}:{1:D2}:{2:D2}", (int)t.TotalHours, t.Minutes, t.Seconds);
                 } // end if duration > 0
                 else
                 {
@@ -1923,9 +1923,9 @@ namespace Branelor.DataInterface
                     if (this.TimeRecorderStop - this.TimeRecorderStart > TimeSpan.Zero)
                     {
                         TimeSpan sessionDuration = this.TimeRecorderStop - this.TimeRecorderStart;
-                        // As above, whole days are dropped, so a session of 26 hours 5 minutes
-                        // shows as "02:05:00".
-                        return string.Format("{0:D2}:{1:D2}:{2:D2}", sessionDuration.Hours, sessionDuration.Minutes, sessionDuration.Seconds);
+                        // As above, whole days are counted into the hours, so a session of 26 hours
+                        // 5 minutes shows as "26:05:00".
+                        return string.Format("{0:D2}:{1:D2}:{2:D2}", (int)sessionDuration.TotalHours, sessionDuration.Minutes, sessionDuration.Seconds);
                     } // end if duration non-zero
                     else
                         return "N/A";
@@ -2120,10 +2120,9 @@ namespace Branelor.DataInterface
             }
             else
             {
-                // Multi-file recordings are matched as "<base>_W*_.<ext>". The raw extension is
-                // placed after a literal dot, so it must be given without a leading dot for the
-                // pattern to match.
-                string rawMultiFileName = string.Format(@"{0}_W*_.{1}", this.BaseFileName, this.RawDataExtension);
+                // Multi-file recordings are matched as "<base>_W*_<ext>", with the raw extension
+                // given with its leading dot, e.g. "rec_W*_.raw".
+                string rawMultiFileName = string.Format(@"{0}_W*_{1}", this.BaseFileName, this.RawDataExtension);
                 FileInfo[] fileInfoArray = dirInfo.GetFiles(rawMultiFileName);
 
                 for (int i = 0; i < fileInfoArray.Length; i++)
