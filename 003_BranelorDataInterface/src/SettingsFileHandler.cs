@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -357,19 +358,17 @@ namespace Branelor.DataInterface
 			for (XElement triggerElement = tSettingsElement.Element(m_startTriggerSettingsXmlName); triggerElement != null; triggerElement = sTriggerElement)
 			{
 				XElement miscTriggerElement = triggerElement.Element(m_miscTriggerSettingsXmlName);
-				if (miscTriggerElement != null && miscTriggerElement.Value != "")
+				// A name that is not in EnTriggerType is skipped, so the trigger type keeps its
+				// previous value.
+				if (miscTriggerElement != null && miscTriggerElement.Value != "" && Enum.TryParse(miscTriggerElement.Value, out EnTriggerType typ))
 				{
-					// Enum.Parse throws on a name that is not in EnTriggerType. That exception is
-					// not a NullReferenceException, so it is caught only by the outer catch of
-					// OpenSettingsFile and fails the whole load.
-					EnTriggerType typ = (EnTriggerType)Enum.Parse(typeof(EnTriggerType), miscTriggerElement.Value);
 					settings.RecorderDataFileSettings.StartTriggerType = typ;
 				}
 
 				XElement tstreamElem = triggerElement.Element(m_triggerStreamSettingsXmlName)?.Element(m_streamGuidXmlName);
 				if (tstreamElem != null)
 				{
-					// Guid.Parse throws FormatException on a malformed value, which also fails the
+					// Guid.Parse throws FormatException on a malformed value, which fails the
 					// whole load through the outer catch.
 					Guid streamGuid = Guid.Parse(tstreamElem.Value);
 					settings.RecorderDataFileSettings.StartTriggerStreamGuid = streamGuid;
@@ -392,9 +391,8 @@ namespace Branelor.DataInterface
 			for (XElement triggerElement = sTriggerElement; triggerElement != null; triggerElement = sTriggerElement)
 			{
 				XElement miscTriggerElement = triggerElement.Element(m_miscTriggerSettingsXmlName);
-				if (miscTriggerElement != null && miscTriggerElement.Value != "")
+				if (miscTriggerElement != null && miscTriggerElement.Value != "" && Enum.TryParse(miscTriggerElement.Value, out EnTriggerType typ))
 				{
-					EnTriggerType typ = (EnTriggerType)Enum.Parse(typeof(EnTriggerType), miscTriggerElement.Value);
 					settings.RecorderDataFileSettings.StopTriggerType = typ;
 				}
 
@@ -435,10 +433,9 @@ namespace Branelor.DataInterface
 				elem = instElm.Element(m_instrumentInfoXmlName).Element(m_displayNameXmlName);
 				ii.DisplayName = elem?.Value;
 				elem = instElm.Element(m_instrumentInfoXmlName).Element(m_instanceXmlName);
-				// int.Parse(null) throws ArgumentNullException when the instance element is
-				// missing. It is not caught here or by the NullReferenceException handler, so it
-				// fails the whole load.
-				ii.Instance = int.Parse(elem?.Value);
+				// A missing instance element leaves Instance at 0.
+				if (elem != null)
+					ii.Instance = int.Parse(elem.Value);
 
 				// DataSource Infos
 				XElement dataSourceElement = instElm.Element(m_dataSourceXmlName);
@@ -457,10 +454,9 @@ namespace Branelor.DataInterface
 						XElement tmp = dataSourceElement.Element(m_dataSourceSettingsXmlName).Element(m_frontendProfileXmlName)?.Element(m_samplerateXmlName);
 						if (tmp != null)
 						{
-							// decimal.Parse uses the current culture, so a sample rate written
-							// with a different decimal separator may be misread or throw. The same
-							// applies to the tick value parsed below.
-							di.SampleRateElectrodes = decimal.Parse(tmp.Value);
+							// The sample rate is parsed with the culture named in the header, the one
+							// the file was written under.
+							di.SampleRateElectrodes = decimal.Parse(tmp.Value, CultureInfo.GetCultureInfo(m_recorderSettingsHeader.CultureName));
 						}
 
 						tmp = dataSourceElement.Element(m_dataSourceSettingsXmlName).Element(m_frontendProfileXmlName)?.Element(m_tickXmlName);
@@ -498,7 +494,7 @@ namespace Branelor.DataInterface
 					else
 					{
 						// Old BrainWave.rus, user name is contained in unknown xml section
-						ii.UserDefinedName = userDefElem.Descendants(XName.Get(m_recorderCustomNameSettingsXmlName)).First().Value;
+						ii.UserDefinedName = userDefElem.Descendants(XName.Get(m_recorderCustomNameSettingsXmlName)).FirstOrDefault()?.Value;
 					}
 				}
 

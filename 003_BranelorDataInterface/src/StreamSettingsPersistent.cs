@@ -1128,9 +1128,8 @@ public class StreamSettingsPersistent
             foreach (var foreachItem in timestampSettings.WithIndex())
             {
                 var streamSetting = foreachItem.Value;
+                if (!(streamSetting.StreamID.SourceInstrumentID is null))
                 {
-                    // This block has no null check on SourceInstrumentID, unlike the other tooltip
-                    // loops.
                     var text = $"GUID: {streamSetting.StreamID.Name}  DisplayName: {streamSetting.StreamID.SourceInstrumentID.DisplayName}  Instance {streamSetting.StreamID.SourceInstrumentID.Instance}";
                     if (!foreachItem.IsLast)
                     {
@@ -1168,9 +1167,9 @@ public class StreamSettingsPersistent
         if (HasCrossChannelData())
         {
             var timestampSettings = this.GetCrossChannelDataSettings();
-            // Cross-channel data shares FilterToolTip with filter data; clearing it here drops the
+            // Cross-channel data shares FilterToolTip with filter data, so its entries follow the
             // filter entries written just above.
-            info.FilterToolTip = string.Empty;
+            info.FilterToolTip = HasFilterData() && !string.IsNullOrEmpty(info.FilterToolTip) ? info.FilterToolTip + ", " : string.Empty;
             foreach (var foreachItem in timestampSettings.WithIndex())
             {
                 var streamSetting = foreachItem.Value;
@@ -1223,6 +1222,7 @@ public class StreamSettingsPersistent
         var baseFilenameWithPath = Path.Combine(info.PathToDataFiles, info.BaseFileName);
         if (info.IsMultiFile)
         {
+            info.FileSize = 0;
             foreach (var arrayName in info.ArrayNames)
             {
                 // Arrays whose names start with "well" (checked case-sensitively, with current
@@ -1233,16 +1233,14 @@ public class StreamSettingsPersistent
                     if (File.Exists(filename))
                     {
                         var fileInfo = new FileInfo(filename);
-                        // Each found file overwrites FileSize, so in the multi-file case it holds
-                        // the size of the last array checked, not a sum.
-                        info.FileSize = fileInfo.Length;
+                        // Each found file adds to FileSize, so in the multi-file case it holds
+                        // the total size of the array files.
+                        info.FileSize += fileInfo.Length;
                     }
                     else
                     {
-                        info.FileSize = 0;
-                        // A missing file resets FileSize to 0 and sets the error, but a later
-                        // array with an existing file still overwrites the size; the error type is
-                        // not cleared.
+                        // A missing file adds nothing and sets the error; the error type is not
+                        // cleared by a later array with an existing file.
                         info.DataFileErrorType = SettingsFileInfo.EnDataFileErrorType.NoRawDataFile;
                     }
                 }
@@ -1390,9 +1388,9 @@ public class StreamSettingsPersistent
                             else
                             {
                                 result = ResultTuple.CreateFailTuple("SampledDataStreamSettings version element seems to be corrupt, expected integer value!");
-                                // This break only leaves the do-while; parsing then goes on to
-                                // ReadEndElement and the layout repair, and the failed result is
-                                // returned with a partly filled instance.
+                                // This break only leaves the do-while; parsing then skips
+                                // ReadEndElement and goes on to the layout repair, and the failed
+                                // result is returned with a partly filled instance.
                                 break;
                             }
                         }
@@ -1444,7 +1442,12 @@ public class StreamSettingsPersistent
                     }
                 } while (reader.NodeType != XmlNodeType.EndElement || !(reader.Name == "StreamSettings"));
 
-                reader.ReadEndElement();
+                // After a failed version check or Read the reader is still inside a child, so the
+                // closing StreamSettings tag is read only when the loop ran through.
+                if (result.IsOK())
+                {
+                    reader.ReadEndElement();
+                }
 
                 // This check sits after the stream loop, so a file without data file info still
                 // has all its stream settings parsed before the exception is thrown.
