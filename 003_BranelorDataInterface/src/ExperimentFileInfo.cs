@@ -48,9 +48,9 @@ namespace Branelor.DataInterface
 
         public ExperimentSettingsInfo(ExperimentSettingsInfo esi)
         {
-            // Shares the same list instead of copying it, so adding an instrument through either
-            // object changes both.
-            Instruments = esi.Instruments;
+            // Copies the list; the entries are structs, so adding an instrument through either
+            // object leaves the other unchanged.
+            Instruments = new List<InstrumentInfo>(esi.Instruments);
         }
         #endregion
 
@@ -71,9 +71,8 @@ namespace Branelor.DataInterface
             //populate the list 
             foreach (InstrumentInfo entry in Instruments)
             {
-                // Copies the names exactly as stored, so an empty or null DisplayName is passed
-                // through unchanged and is not replaced by the UniqueName.
-                ins.Add((entry.UniqueName, entry.DisplayName));
+                // An empty or null DisplayName is replaced by the UniqueName.
+                ins.Add((entry.UniqueName, string.IsNullOrEmpty(entry.DisplayName) ? entry.UniqueName : entry.DisplayName));
             }
             return ins;
         }

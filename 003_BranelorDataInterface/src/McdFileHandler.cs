@@ -1607,7 +1607,9 @@ namespace Branelor.DataInterface
                             // The timestamp is taken before advancing, so the returned chunk
                             // carries the start time of the data it contains.
                             this.analogValues[stream] = QueryChunk(this.readerPosition_Chunk[stream], streamReference[stream].GetADZero());
-                            long timestampTemp = this.readerPosition_Chunk[stream].GetTimeStampFrom().GetLocalDateTimeTicks();
+                            CMC_TimeStampNet timeFrom = this.readerPosition_Chunk[stream].GetTimeStampFrom();
+                            long timestampTemp = timeFrom.GetLocalDateTimeTicks();
+                            timeFrom.Dispose();
                             this.readerPosition_TimeStamp_InTicks[stream] = timestampTemp - this._recordingStartInTicks;
                             // The reader moves on now; a null next chunk marks the returned chunk
                             // as the last.
@@ -1665,7 +1667,9 @@ namespace Branelor.DataInterface
                         //read every time for every channel to avoid un/set of flags.
 
                         this.analogValues[stream] = QueryChunk(this.readerPosition_Chunk[stream], this.streamReference[stream].GetADZero());
-                        long timestampTemp = this.readerPosition_Chunk[stream].GetTimeStampFrom().GetLocalDateTimeTicks();
+                        CMC_TimeStampNet timeFrom = this.readerPosition_Chunk[stream].GetTimeStampFrom();
+                        long timestampTemp = timeFrom.GetLocalDateTimeTicks();
+                        timeFrom.Dispose();
                         this.readerPosition_TimeStamp_InTicks[stream] = timestampTemp - this._recordingStartInTicks;
 
                         int positionInChunk = hwIDsOfStream.IndexOf(id);
@@ -2075,6 +2079,7 @@ namespace Branelor.DataInterface
                     bool hasEventTimeData = this.lastTriggerEvent[stream].HasEventTimeData();
 
                     long timestamp = time.GetLocalDateTimeTicks() - this._recordingStartInTicks;
+                    time.Dispose();
 
                     // The cursor is advanced before the event is built; Last is set when no
                     // further trigger event exists.
