@@ -128,15 +128,15 @@ namespace Branelor.RawDataFileIO
         /// <param name="streams"></param>
         public override void Replay(int recording, List<(Guid streamID, List<int> entityIDs)> streams)
         {
-            roi.Clear();
+            var rois = new List<RegionOfInterest>();
             var region = new RegionOfInterest
             {
                 From = 0,
                 To = reader.RecordingHdr[recording].Duration
             };
-            roi.Add(region);
+            rois.Add(region);
 
-            Replay(recording, streams, roi);
+            Replay(recording, streams, rois);
         }
         public override void Replay(int recording, List<(Guid streamID, List<int> entityIDs)> streams, List<RegionOfInterest> rois)
         {
@@ -327,16 +327,16 @@ namespace Branelor.RawDataFileIO
         #region Dispatcher Logic
         public override void Start(int recording, (Guid streamID, List<int> entityIDs) stream)
         {
-            roi.Clear();
+            var rois = new List<RegionOfInterest>();
             var region = new RegionOfInterest
             {
                 From = 0,
                 To = reader.RecordingHdr[recording].Duration
             };
-            roi.Add(region);
+            rois.Add(region);
 
             var s = new List<(Guid streamID, List<int> entityIDs)> { stream };
-            Start(recording, s, roi, false);
+            Start(recording, s, rois, false);
         }
         public override void Start(int recording, (Guid streamID, List<int> entityIDs) stream, List<RegionOfInterest> rois, bool stopBeforeEof)
         {
@@ -346,15 +346,15 @@ namespace Branelor.RawDataFileIO
 
         public override void Start(int recording, List<(Guid streamID, List<int> entityIDs)> streams)
         {
-            roi.Clear();
+            var rois = new List<RegionOfInterest>();
             var region = new RegionOfInterest
             {
                 From = 0,
                 To = reader.RecordingHdr[recording].Duration
             };
-            roi.Add(region);
+            rois.Add(region);
 
-            Start(recording, streams, roi, false);
+            Start(recording, streams, rois, false);
         }
         /// <summary>
         /// A call is ignored while a replay is running, while no file is open, or for an unknown
