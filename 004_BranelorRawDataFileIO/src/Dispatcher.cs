@@ -380,6 +380,8 @@ namespace Branelor.RawDataFileIO
             roiStreams = streams;
             roi = rois;
             
+            // set before the thread runs, so a second Start right after this one is ignored
+            replayIsRunning = true;
             thread = new Thread(dispatcher);
             thread.Start();
         }
