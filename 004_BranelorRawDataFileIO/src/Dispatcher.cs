@@ -189,9 +189,7 @@ namespace Branelor.RawDataFileIO
                 replayIsRunning = true;
 
                 DispatchEvtState(replayRecording, enState.NextRecording);
-                // Replay and Start report region changes with currentRecording, which Replay
-                // itself never sets.
-                DispatchEvtState(currentRecording, enState.NextROI);
+                DispatchEvtState(replayRecording, enState.NextROI);
 
                 dispatchTimer = new Timer(DispatchTimerCallback);
                 // The due time 0 starts the first read at once, and period -1 disables repeating,
@@ -232,7 +230,7 @@ namespace Branelor.RawDataFileIO
             // advance the region unless the last stream also ends.
             if (!result)
             {
-                DispatchEvtState(currentRecording, enState.FinishROI);
+                DispatchEvtState(replayRecording, enState.FinishROI);
 
                 if (currentRoI < roi.Count - 1)
                 {
@@ -246,7 +244,7 @@ namespace Branelor.RawDataFileIO
                         reader.SetReaderPosition(replayRecording, streamID, entityIDs, time);
                     }
 
-                    DispatchEvtState(currentRecording, enState.NextROI);
+                    DispatchEvtState(replayRecording, enState.NextROI);
                 }
                 else
                 {
@@ -270,14 +268,14 @@ namespace Branelor.RawDataFileIO
                             reader.SetReaderPosition(replayRecording, streamID, entityIDs, time);
                         }
 
-                        DispatchEvtState(currentRecording, enState.NextROI);
+                        DispatchEvtState(replayRecording, enState.NextROI);
                     }
                 }
             }
 
             if (replayIsOver)
             {
-                DispatchEvtState(currentRecording, enState.FinishRecording);
+                DispatchEvtState(replayRecording, enState.FinishRecording);
 
                 dispatchTimer.Dispose();
                 replayIsRunning = false;
