@@ -783,9 +783,9 @@ namespace Branelor.RawDataFileIO
                         else
                         {
                             tEnd = data.TimeStamp;
-                            // Chunks are keyed by step index. A second entity reusing the same
-                            // index would collide in the dictionary.
-                            dataChunks.Add(i, data);
+                            // Chunks are numbered in the order read, entity after entity, so
+                            // every entity's frames find a key; each chunk's ID names its entity.
+                            dataChunks.Add(dataChunks.Count, data);
                         }
                     }
                     else

@@ -25,7 +25,7 @@ namespace Branelor.DataStream
         public long To { get; }
 
         /// <summary>
-        /// chunks by channel ID (frames: by step)
+        /// chunks by channel ID (frames: numbered in the order read)
         /// </summary>
         public Dictionary<int, DataChunk<T>> Data { get; }
     }
