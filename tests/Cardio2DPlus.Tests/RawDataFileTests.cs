@@ -155,6 +155,98 @@ namespace Cardio2DPlus.Tests
         }
 
         [Fact]
+        public void AStartDuringAReplayLeavesItsRegionsAndReplayReportsTheReplayedRecording()
+        {
+            Dispatcher dispatcher = Open();
+            var states = new List<(int recording, DispatcherBase.enState state)>();
+            var gate = new ManualResetEventSlim();
+            var finished = new AutoResetEvent(false);
+            dispatcher.EvtState += (sender, e) =>
+            {
+                states.Add((e.Recording, e.State));
+                if (e.State == DispatcherBase.enState.NewROI)
+                    gate.Wait(10000);
+                if (e.State == DispatcherBase.enState.Finished)
+                    finished.Set();
+            };
+            var rois = new List<DispatcherBase.RegionOfInterest>
+            {
+                new DispatcherBase.RegionOfInterest { From = 20000, To = 47000 },
+                new DispatcherBase.RegionOfInterest { From = 100000, To = 120000 }
+            };
+            var streams = new List<(Guid streamID, List<int> entityIDs)> { (stream, channels.ToList()) };
+
+            // the short Start comes while the thread waits in the first region; it is ignored
+            dispatcher.Start(3, streams, rois, false);
+            dispatcher.Start(3, streams);
+            gate.Set();
+            Assert.True(finished.WaitOne(10000));
+            Assert.Equal(2, states.Count(x => x.state == DispatcherBase.enState.NewROI));
+            Assert.Equal(new long[] { 20000, 100000 }, rois.Select(r => r.From));
+
+            // the timer driven Replay reports its own recording, not the one of the Start before
+            states.Clear();
+            dispatcher.ReplayUntilStop = false;
+            dispatcher.Replay(7, streams);
+            Assert.True(finished.WaitOne(10000));
+            Assert.Equal(new[] { DispatcherBase.enState.NewRecording, DispatcherBase.enState.NewROI, DispatcherBase.enState.FinishROI, DispatcherBase.enState.Finished }, states.Select(x => x.state).ToArray());
+            Assert.All(states, x => Assert.Equal(7, x.recording));
+            dispatcher.FileClose();
+        }
+
+        [Fact]
+        public void AFrameStreamOfTwoEntitiesReplaysTheFramesOfBoth()
+        {
+            string other = file + ".frames";
+            Guid frames = Guid.NewGuid();
+            try
+            {
+                Writer writer = new Writer { Magic = "Cardio2D" };
+                writer.Open(other);
+                writer.WriteFileHdr(new FileHeader { ProgramVersion = "5.1", Guid = fileGuid });
+                RecordingHeader hdr = new RecordingHeader { RecordingID = 1, Duration = 3000 };
+                hdr.FrameStreams.Add(frames, new InfoStream<InfoFrame, string> { Stream = frames, StreamType = enStreamType.Frame, DataSubType = "" });
+                hdr.entityIdToInt[frames] = new Dictionary<int, int> { { 1, 0 }, { 2, 1 } };
+                foreach (int id in new[] { 1, 2 })
+                {
+                    InfoFrame frame = new InfoFrame { ID = id, RawDataType = enRawDataType.Short, Tick = 1000 };
+                    frame.SensorConversionFactors[(0, 0)] = 1;
+                    hdr.FrameStreams[frames].Entities.Add(frame);
+                    hdr.entityItemCount[id - 1] = 0;
+                }
+                writer.WriteRecordingHdr(hdr);
+                for (short t = 0; t < 3; t++)
+                {
+                    foreach (short id in new short[] { 1, 2 })
+                        writer.WriteFrame(frames, id, t * 1000, new short[] { id, t }, 2);
+                }
+                writer.FinishRecording(3000);
+                writer.Close();
+
+                Dispatcher dispatcher = new Dispatcher { FileMagic = "Cardio2D" };
+                dispatcher.FileOpen(other);
+                var received = new List<(int, long, short, short)>();
+                var finished = new ManualResetEventSlim();
+                dispatcher.EvtRawDataInt16 += (s, packet) => received.AddRange(packet.Data.Values.Select(c => (c.ID, c.TimeStamp, c.Data[0], c.Data[1])));
+                dispatcher.EvtState += (sender, e) =>
+                {
+                    if (e.State == DispatcherBase.enState.Finished)
+                        finished.Set();
+                };
+
+                dispatcher.Start(1, (frames, null));
+
+                Assert.True(finished.Wait(10000));
+                Assert.Equal(new[] { 1, 2 }.SelectMany(id => new[] { 0, 1, 2 }.Select(t => (id, t * 1000L, (short)id, (short)t))), received.OrderBy(x => x));
+                dispatcher.FileClose();
+            }
+            finally
+            {
+                File.Delete(other);
+            }
+        }
+
+        [Fact]
         public void FilesOfAnotherMagicOrPriorTo5AreRefused()
         {
             string other = file + ".other";
