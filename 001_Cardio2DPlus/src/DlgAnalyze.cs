@@ -963,9 +963,8 @@ namespace Cardio2DPlus
 
         private void OnButtonCloseClick(object sender, EventArgs e)
         {
-            // Handlers are detached before closing so events raised by control no longer reach
-            // this form.
-            UnSubscribe();
+            // OnClosing detaches the handlers, so events raised by control no longer reach this
+            // form.
             Close();
         }
 
