@@ -92,6 +92,7 @@ namespace Cardio2DPlus.Tests
                     Assert.Equal(new List<int> { 0, 1, 2 }, control.Analyzer.Results.GetRecordingIDs());
                     foreach (int rec in new[] { 0, 1, 2 })
                         Assert.Equal(3501, control.Analyzer.Results.GetAverage(rec, control.Settings.MEA.ProcessDataChIDs[0]).Mean.Length);
+                    Pump(() => Field<Button>(dlg, "buttonClose").Enabled);
                     Handle(dlg, "OnButtonCloseClick", EventArgs.Empty);
                 }
                 // closed from its title bar: a later run no longer reaches the disposed dialog
