@@ -3144,10 +3144,10 @@ namespace Cardio2DPlus
             {
                 System.IO.File.Copy(mainFile, filePath);
             }
-            string avgFile = System.IO.Path.ChangeExtension(mainFile, Branelor.CardioFileIO.AverageFile.Extension);
+            string avgFile = Branelor.CardioFileIO.ResultsIO.AverageFileName(mainFile);
             if (System.IO.File.Exists(avgFile))
             {
-                System.IO.File.Copy(avgFile, System.IO.Path.ChangeExtension(filePath, Branelor.CardioFileIO.AverageFile.Extension));
+                System.IO.File.Copy(avgFile, Branelor.CardioFileIO.ResultsIO.AverageFileName(filePath));
             }
 
             // The results are saved before DisplaySettings, which reloads the settings tree from

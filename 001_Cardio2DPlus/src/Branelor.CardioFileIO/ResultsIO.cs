@@ -186,7 +186,8 @@ namespace Branelor.CardioFileIO
       }
     }
 
-    private static string AverageFileName(string fileName)
+    /// <summary>The averages file that belongs to the results file fileName.</summary>
+    internal static string AverageFileName(string fileName)
     {
       return System.IO.Path.ChangeExtension(fileName, AverageFile.Extension);
     }
