@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Branelor.DataStream;
+using Branelor.Dispatcher;
 
 namespace Branelor.RawDataFileIO
 {

@@ -15,7 +15,6 @@ using Branelor.RawDataFileIO;
 using static Branelor.CardioFileIO.PropertyExperiment;
 using Branelor.Dispatcher;
 using Branelor.DataStream;
-using Branelor.Utility.Settings;
 using Buffer = Branelor.Tools.Buffer;
 
 namespace Cardio2DPlus

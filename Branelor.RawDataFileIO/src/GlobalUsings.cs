@@ -1,2 +1,0 @@
-// Dispatcher.cs derives from Branelor.Dispatcher.DispatcherBase but imports only Branelor.DataStream.
-global using Branelor.Dispatcher;
