@@ -193,8 +193,7 @@ namespace Cardio2DPlus
             this.treeViewSettings.Nodes.Clear();
             this.treeViewSettings.Nodes.Add(new TreeNode(doc.DocumentElement.Name));
 
-            TreeNode tNode = new TreeNode();
-            tNode = this.treeViewSettings.Nodes[0];
+            TreeNode tNode = this.treeViewSettings.Nodes[0];
 
             this.AddNode(doc.DocumentElement, ref tNode);
             
