@@ -641,17 +641,16 @@ namespace Cardio2DPlus
             // Integer division drops any remainder of width / columns. GridColumns and GridRows
             // must be non-zero.
             int ew = 2 * settings.MapPropagation.ElectrodeDiameter;
-            int ew2 = 2 * settings.MapPropagation.ElectrodeDiameter;
             foreach (KeyValuePair<int, Branelor.CardioFileIO.PropertyChannel> channel in settings.MEA.Channels)
             {
                 // Only recorded channels get a patch, and each patch ID is the channel key.
                 if (channel.Value.RecordData)
                 {
                     int sx = settings.MapPropagation.ElectrodeGridCoordinates.Width / settings.MEA.GridColumns;
-                    int x = settings.MapPropagation.ElectrodeGridCoordinates.X + sx * channel.Value.DisplayGridColumn - ew2 / 2;
+                    int x = settings.MapPropagation.ElectrodeGridCoordinates.X + sx * channel.Value.DisplayGridColumn - ew / 2;
                     int sy = settings.MapPropagation.ElectrodeGridCoordinates.Height / settings.MEA.GridRows;
                     int y = settings.MapPropagation.ElectrodeGridCoordinates.Y + sy * channel.Value.DisplayGridRow - ew / 2;
-                    this.panelTabHBLatencyColorMap.InteractivePictureBox.AddPatch(channel.Key, x, y, ew2, ew);
+                    this.panelTabHBLatencyColorMap.InteractivePictureBox.AddPatch(channel.Key, x, y, ew, ew);
                 }
             }
         }
