@@ -2089,12 +2089,11 @@ namespace Cardio2DPlus
             }
         }
 
-        private void LoadPanelTabQTRecordingsPlotData(int channelID)
+        private void LoadPanelTabQTRecordingsPlotData(int chID)
         {
             foreach (Branelor.CardioFileIO.PropertyExperiment.InfoRecording infoRecording in control.Settings.Experiment.InfoRecordings)
             {
                 int recID = infoRecording.RecordingID;
-                int chID = channelID;
                 string doseStr = Branelor.Tools.Convert.Dose(infoRecording.Dose);
                 int sampleCount = 0;
 
