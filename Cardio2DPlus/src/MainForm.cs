@@ -2097,12 +2097,11 @@ namespace Cardio2DPlus
                 string doseStr = Branelor.Tools.Convert.Dose(infoRecording.Dose);
                 int sampleCount = 0;
 
-                Branelor.CardioTools.QTIntervalAve qtInterval = new Branelor.CardioTools.QTIntervalAve(-9);
                 Branelor.CardioFileIO.Results.Average average = control.Analyzer.Results.GetAverage(recID, chID);
                 if (average != null)
                 {
                     sampleCount = average.Samples;
-                    qtInterval = control.Analyzer.Results.GetQTFromAverage(recID, chID);
+                    Branelor.CardioTools.QTIntervalAve qtInterval = control.Analyzer.Results.GetQTFromAverage(recID, chID);
                     long preHBInterval = control.Settings.Analyze.GetRecording(recID).AveragePreHBInterval;
                     panelTabQTRecordingsPlot.SetData(recID, average.Mean, preHBInterval);
                     if (qtInterval != null)
