@@ -907,7 +907,7 @@ namespace Cardio2DPlus
                     {
                         foreach (KeyValuePair<long, ushort[]> uintData in BranelorDispatcher.GetChannelData<ushort>(mainForm.DisplayRecordingID, analogStreamGuid, chID, e.From, e.To))
                         {
-                            data.Add(uintData.Key, Array.ConvertAll(uintData.Value, x => (int)x - infoChannelFrame0.ADZero));
+                            data.Add(uintData.Key, Array.ConvertAll(uintData.Value, x => x - infoChannelFrame0.ADZero));
                         }
                     }
 
@@ -1154,7 +1154,7 @@ namespace Cardio2DPlus
                         {
                             foreach (KeyValuePair<long, ushort[]> uintData in BranelorDispatcher.GetChannelData<ushort>(mainForm.DisplayRecordingID, analogStreamGuid, chID, Buffer.From, Buffer.To))
                             {
-                                data.Add(uintData.Key, Array.ConvertAll(uintData.Value, x => (int)x - infoChannelFrame0.ADZero));
+                                data.Add(uintData.Key, Array.ConvertAll(uintData.Value, x => x - infoChannelFrame0.ADZero));
                             }
                         }
 
