@@ -520,8 +520,7 @@ namespace Cardio2DPlus
             {
                 // The map is copied before it is handed to the recorder, so the recorder holds its
                 // own bitmap.
-                Bitmap layout = new Bitmap(e.Map);
-                MovieRecorderPropagation.AddMap(layout);
+                MovieRecorderPropagation.AddMap(new Bitmap(e.Map));
             }
         }
 
@@ -529,8 +528,7 @@ namespace Cardio2DPlus
         {
             if (MovieRecorderFP.IsRecording)
             {
-                Bitmap layout = new Bitmap(e.Map);
-                MovieRecorderFP.AddMap(layout);
+                MovieRecorderFP.AddMap(new Bitmap(e.Map));
             }
         }
         #region Dispatcher
