@@ -452,7 +452,7 @@ namespace Cardio2DPlus
             upDownAveragerPreInterval.Value = (long)(propAnalyze.GetRecording(currentRecordingID).AveragePreHBInterval * 0.001);
             upDownAveragerPostInterval.Value = (long)(propAnalyze.GetRecording(currentRecordingID).AveragePostHBInterval * 0.001);
 
-            upDown2DMinClusterChannels.Value = (decimal)propAnalyze.GetRecording(currentRecordingID).MinimumClusterChannels;
+            upDown2DMinClusterChannels.Value = propAnalyze.GetRecording(currentRecordingID).MinimumClusterChannels;
             // Stored in µs and shown in whole ms, with the fraction cut off.
             upDown2DPropagationTime.Value = (long)(propAnalyze.GetRecording(currentRecordingID).PropagationTimeMax * 0.001);
 
@@ -462,7 +462,7 @@ namespace Cardio2DPlus
             upDownQTSearchStart.Value = (long)(propAnalyze.GetRecording(currentRecordingID).TDetectorSearchStart * 0.001);
             // The stored value is a count in Tick units; it is shown in ms as count × Tick × 0.001
             // × 2. Example: Tick 50 and a count of 11 give 1.1 ms, then rounded to one decimal.
-            decimal diffNeighboursValue = (decimal)propAnalyze.GetRecording(currentRecordingID).TDetectorDiffNeighbours;
+            decimal diffNeighboursValue = propAnalyze.GetRecording(currentRecordingID).TDetectorDiffNeighbours;
             diffNeighboursValue *= control.Settings.DataSource.Tick * 0.001m * 2;
             diffNeighboursValue = Math.Round(diffNeighboursValue, 1, MidpointRounding.AwayFromZero);
             // NumericUpDown throws when Value is set above Maximum, so a larger stored count is
