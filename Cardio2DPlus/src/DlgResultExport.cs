@@ -375,13 +375,13 @@ namespace Cardio2DPlus {
         /// -1.
         /// </summary>
         private Int32 GetRecordingIDFromComboBoxEntry(string entry) {
-            string[] str = entry.Split(' ');
-            if (str.Length > 1) {
-                string start = str[1];
-                if (start.EndsWith(":"))
-                    start = start.Remove(start.Length - 1);
+            string[] tokens = entry.Split(' ');
+            if (tokens.Length > 1) {
+                string idToken = tokens[1];
+                if (idToken.EndsWith(":"))
+                    idToken = idToken.Remove(idToken.Length - 1);
                 Int32 id = 0;
-                if (Int32.TryParse(start, out id))
+                if (Int32.TryParse(idToken, out id))
                     return id;
             }
             return -1;
