@@ -38,7 +38,7 @@ namespace Branelor.RawDataFileIO
 		private long previousEntityPosition = -1;
 
 		///<summary>dictionary with positions of the last written block per entity</summary>
-		private Dictionary<int, long> firstRecordingEntityPosition = new Dictionary<int, long>();
+		private Dictionary<int, long> previousRecordingEntityPosition = new Dictionary<int, long>();
 
 		///<summary>dictionary with positions of the location table placements in the entity headers</summary>
 		private Dictionary<int, long> lastRecordingEntityPosition = new Dictionary<int, long>();
@@ -142,7 +142,7 @@ namespace Branelor.RawDataFileIO
                 rec = hdr;
 
                 previousEntityPosition = -1;
-                firstRecordingEntityPosition.Clear();
+                previousRecordingEntityPosition.Clear();
                 recordingHeaderEntitySizePosition = -1;
                 nextRecordingEntityPosition.Clear();
                 lastRecordingEntityPosition.Clear();
@@ -238,7 +238,7 @@ namespace Branelor.RawDataFileIO
 
                     //create entity chain
                     //no block of this entity is written yet
-                    firstRecordingEntityPosition.Add(EntityID, -1);
+                    previousRecordingEntityPosition.Add(EntityID, -1);
                     WriteHeaderField(50, "EntityID", EntityID.ToString());
 
                     //tell this entity where the next entity is, set to -1 until next entity set
@@ -325,7 +325,7 @@ namespace Branelor.RawDataFileIO
 
                     //create entity chain
                     //no block of this entity is written yet
-                    firstRecordingEntityPosition.Add(EntityID, -1);
+                    previousRecordingEntityPosition.Add(EntityID, -1);
                     WriteHeaderField(50, "EntityID", EntityID.ToString());
                     
                     //tell this entity where the next entity is, set to -1 until next entity set
@@ -370,7 +370,7 @@ namespace Branelor.RawDataFileIO
 
                     //create entity chain
                     //no block of this entity is written yet
-                    firstRecordingEntityPosition.Add(EntityID, -1);
+                    previousRecordingEntityPosition.Add(EntityID, -1);
                     WriteHeaderField(50, "EntityID", EntityID.ToString());
 
                     //tell this entity where the next entity is, set to -1 until next entity set
@@ -448,7 +448,7 @@ namespace Branelor.RawDataFileIO
 
                     //create entity chain
                     //no block of this entity is written yet
-                    firstRecordingEntityPosition.Add(EntityID, -1);
+                    previousRecordingEntityPosition.Add(EntityID, -1);
                     WriteHeaderField(50, "EntityID", EntityID.ToString());
 
                     //tell this entity where the next entity is, set to -1 until next entity set
@@ -502,7 +502,7 @@ namespace Branelor.RawDataFileIO
 
                     //create entity chain
                     //no block of this entity is written yet
-                    firstRecordingEntityPosition.Add(EntityID, -1);
+                    previousRecordingEntityPosition.Add(EntityID, -1);
                     WriteHeaderField(50, "EntityID", EntityID.ToString());
 
                     //tell this entity where the next entity is, set to -1 until next entity set
@@ -889,10 +889,10 @@ namespace Branelor.RawDataFileIO
 			previousEntityPosition = currentEntityPosition;
 
 			// This is a back link to the previous block of the same entity.
-			// firstRecordingEntityPosition is reused to hold the last written block per entity and
+			// previousRecordingEntityPosition holds the last written block per entity and
 			// is -1 before the first one.
-			WriteHeaderField(50, "EntityPreviousMemPos", firstRecordingEntityPosition[entityID].ToString());
-			firstRecordingEntityPosition[entityID] = previousEntityPosition;
+			WriteHeaderField(50, "EntityPreviousMemPos", previousRecordingEntityPosition[entityID].ToString());
+			previousRecordingEntityPosition[entityID] = previousEntityPosition;
 
 			// The next block of any entity patches this field, which turns the blocks into a chain
 			// across all entities in write order. Before any data is written, the field points
