@@ -666,24 +666,23 @@ namespace Branelor.RawDataFileIO
             foreach (int id in entityIDs)
             {
                 InfoChannel info = reader.RecordingHdr[recording].AnalogStreams[streamID].Entities.GetItem(id);
-                InfoBaseAnalog ana = info as InfoBaseAnalog;
 
                 // raw data can be of different type
                 DataChunk<int> data = null;
 
-                if (ana.RawDataType == enRawDataType.Int)
+                if (info.RawDataType == enRawDataType.Int)
                 {
-                    data = reader.ReadNextAnalog<int>(streamID, id, ana.RawDataBytes);
+                    data = reader.ReadNextAnalog<int>(streamID, id, info.RawDataBytes);
                 }
-                else if (ana.RawDataType == enRawDataType.UInt)
+                else if (info.RawDataType == enRawDataType.UInt)
                 {
-                    DataChunk<ushort> d = reader.ReadNextAnalog<ushort>(streamID, id, ana.RawDataBytes);
+                    DataChunk<ushort> d = reader.ReadNextAnalog<ushort>(streamID, id, info.RawDataBytes);
                     if (d != null)
-                        data = new DataChunk<int>(d.ID, d.TimeStamp, d.Last, Array.ConvertAll<ushort, int>(d.Data, delegate (ushort x) { return x - ana.ADZero; }));
+                        data = new DataChunk<int>(d.ID, d.TimeStamp, d.Last, Array.ConvertAll<ushort, int>(d.Data, delegate (ushort x) { return x - info.ADZero; }));
                 }
-                else if (ana.RawDataType == enRawDataType.Short)
+                else if (info.RawDataType == enRawDataType.Short)
                 {
-                    DataChunk<short> d = reader.ReadNextAnalog<short>(streamID, id, ana.RawDataBytes);
+                    DataChunk<short> d = reader.ReadNextAnalog<short>(streamID, id, info.RawDataBytes);
                     if (d != null)
                         data = new DataChunk<int>(d.ID, d.TimeStamp, d.Last, Array.ConvertAll(d.Data, Convert.ToInt32));
                 }
