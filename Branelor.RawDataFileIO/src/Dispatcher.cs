@@ -829,11 +829,10 @@ namespace Branelor.RawDataFileIO
             int entityID, bool hasNextPacket)
         {
             bool ret = hasNextPacket;
-            DataTimeStamp dataStamp = dataStamps;
-            if (dataStamp != null)
+            if (dataStamps != null)
             {
                 dataTimeStamps.Add(entityID, dataStamps);
-                if (!dataStamp.Last)
+                if (!dataStamps.Last)
                     ret = true;
             }
             return ret;
@@ -966,19 +965,18 @@ namespace Branelor.RawDataFileIO
         /// does not end the stream. A null list adds nothing.
         /// </summary>
         private bool TestDispatchEvents(List<DataEvent<int>> eventsStamps,
-            Dictionary<int, List<DataEvent<int>>> dataTimeStamps,
+            Dictionary<int, List<DataEvent<int>>> dataEvents,
             int entityID, bool hasNextPacket)
         {
             bool ret = hasNextPacket;
-            List<DataEvent<int>> dataStamp = eventsStamps;
-            if (dataStamp != null)
+            if (eventsStamps != null)
             {
-                dataTimeStamps.Add(entityID, eventsStamps);
-                if (!dataStamp.Any())
+                dataEvents.Add(entityID, eventsStamps);
+                if (!eventsStamps.Any())
                 {
                     ret = true;
                 }
-                else if (!dataStamp.Last().Last)
+                else if (!eventsStamps.Last().Last)
                 {
                     ret = true;
                 }
