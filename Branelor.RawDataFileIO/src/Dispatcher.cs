@@ -482,7 +482,7 @@ namespace Branelor.RawDataFileIO
                                 case enStreamType.Analog:
                                     if (entityIDs == null)
                                     {
-                                        res = ReadAndDispatchAnalogNextPacket(currentRecording, streamID, out long sampleCount);
+                                        res = ReadAndDispatchAnalogNextPacket(currentRecording, streamID, out long minEventTime);
                                     }
                                     else
                                     {
@@ -584,18 +584,18 @@ namespace Branelor.RawDataFileIO
             return;
         }
 
-        private bool ReadAndDispatchAnalogNextPacket(int recording, Guid streamID, out long sampleCount)
+        private bool ReadAndDispatchAnalogNextPacket(int recording, Guid streamID, out long minEventTime)
         {
             Dictionary<int, DataChunk<int>> dataChunks = new Dictionary<int, DataChunk<int>>();
 
             // save the beginning of the next dispatchInterval for all channels
             // save the last unread timestamp (if an eof occurs and no rois are defined)
             long newTimeStamp = -1;
-            long lastSampleCount = -1;
+            long dispatchInterval = -1;
             List<int> entityIDs = reader.RecordingHdr[recording].AnalogStreams[streamID].Entities.GetIDs();
 
             // accept data until time exceeds 'time + dispatchInterval'
-            bool analyzedDataState = ProcessRawAnalog(recording, streamID, entityIDs, ref newTimeStamp, ref lastSampleCount, dataChunks);
+            bool analyzedDataState = ProcessRawAnalog(recording, streamID, entityIDs, ref newTimeStamp, ref dispatchInterval, dataChunks);
 
             // A read time that falls below the previous packet end means the reader wrapped back
             // to an earlier region. The old end is added to the offset so times stay increasing
@@ -611,14 +611,14 @@ namespace Branelor.RawDataFileIO
             // thread driven dispatcher sets them to null, so packet times never continue across
             // loops there.
             if (lastEndTime != null && dataLastTime != null && IncrementTimeAfterEachLoop)
-                DispatchEvtDataInt32(streamID, new RawDataPacket<int>(lastEndTime[streamID] + newTimeStamp, lastEndTime[streamID] + newTimeStamp + lastSampleCount, dataChunks));
+                DispatchEvtDataInt32(streamID, new RawDataPacket<int>(lastEndTime[streamID] + newTimeStamp, lastEndTime[streamID] + newTimeStamp + dispatchInterval, dataChunks));
             else
-                DispatchEvtDataInt32(streamID, new RawDataPacket<int>(newTimeStamp, newTimeStamp + lastSampleCount, dataChunks));
+                DispatchEvtDataInt32(streamID, new RawDataPacket<int>(newTimeStamp, newTimeStamp + dispatchInterval, dataChunks));
 
             if (dataLastTime != null)
-                dataLastTime[streamID] = newTimeStamp + lastSampleCount;
+                dataLastTime[streamID] = newTimeStamp + dispatchInterval;
 
-            sampleCount = lastSampleCount;
+            minEventTime = dispatchInterval;
 
             return analyzedDataState;
 
