@@ -171,9 +171,7 @@ namespace Branelor.DataInterface
 
                 _sspFromMcd = new StreamSettingsPersistent();
 
-                string curFileName = mcdFileName;
-                string fileName = curFileName;
-                string mcdFilePath = Path.Combine(info.FileDirectory, fileName);
+                string mcdFilePath = Path.Combine(info.FileDirectory, mcdFileName);
                 
                 FileOpenResultNet fileOpenResult = streamFile.OpenFile(mcdFilePath);
 
