@@ -199,15 +199,15 @@ namespace Branelor.DataInterface
                 if (streamFile.GetSourceType() == SourceTypeNet.MC_HARDWARE_SOURCE ||
                     (streamFile.GetSourceType() == SourceTypeNet.MC_NONE_HARDWARE_SOURCE && layout.GetNameOfConfigMEA(0) == "MEA_NONE_MEA"))
                 {
-                    short allChannels;
-                    short electrodeChannels = streamFile.GetTotalChannels();
+                    short electrodeChannels;
+                    short totalChannels = streamFile.GetTotalChannels();
                     short channels;
 
-                    allChannels = streamFile.GetElectrodeChannels();
+                    electrodeChannels = streamFile.GetElectrodeChannels();
 
                     // A count that is a power of two from 2 to 256 is taken as is; otherwise the
                     // electrode-channel count decides.
-                    switch (electrodeChannels)
+                    switch (totalChannels)
                     {
                         case 2:
                         case 4:
@@ -218,12 +218,12 @@ namespace Branelor.DataInterface
                         case 128:
                         case 256:
                             {
-                                channels = electrodeChannels;
+                                channels = totalChannels;
                                 break;
                             }
                         default:
                             {
-                                channels = allChannels;
+                                channels = electrodeChannels;
                                 break;
                             }
                     }
