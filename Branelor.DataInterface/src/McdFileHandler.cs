@@ -191,7 +191,7 @@ namespace Branelor.DataInterface
 
                 CMC_LayoutNet layout = streamFile.GetLayout();
 
-                McdFileInfo info2 = new McdFileInfo();
+                McdFileInfo mcdInfo = new McdFileInfo();
 
                 string meaTypeFromLsbNetFile;
                 // Hardware-sourced files, and those without a named MEA, get the MEA type from the
@@ -289,11 +289,11 @@ namespace Branelor.DataInterface
                 int monthFromRecorder = streamFile.GetSoftwareVersionMajor() & 0xFFFF;
                 int minorFromRecorder = streamFile.GetSoftwareVersionMinor() >> 16;
                 int revisionFromRecorder = streamFile.GetSoftwareVersionMinor() & 0xFFFF;
-                info2.SwVersion = string.Format("v{0}.{1}.{2}.{3}", yearFromRecorder, monthFromRecorder, minorFromRecorder, revisionFromRecorder);
+                mcdInfo.SwVersion = string.Format("v{0}.{1}.{2}.{3}", yearFromRecorder, monthFromRecorder, minorFromRecorder, revisionFromRecorder);
                 _sspFromMcd.RecorderDataFileSettings.SwVersion = string.Format("v{0}.{1}.{2}.{3}", yearFromRecorder, monthFromRecorder, minorFromRecorder, revisionFromRecorder);
 
                 //determine data source
-                info2.DataSource = streamFile.GetDataSourceName();
+                mcdInfo.DataSource = streamFile.GetDataSourceName();
                 _sspFromMcd.RecorderDataFileSettings.DataSource = streamFile.GetDataSourceName();
 
                 CMC_TimeStampNet mcTimeStampStart;
@@ -302,8 +302,8 @@ namespace Branelor.DataInterface
                 mcTimeStampStart = streamFile.GetStartTime();
                 mcTimeStampEnd = streamFile.GetStopTime();
 
-                info2.StartTime = mcTimeStampStart.GetLocalDateTime();
-                info2.StopTime = mcTimeStampEnd.GetLocalDateTime();
+                mcdInfo.StartTime = mcTimeStampStart.GetLocalDateTime();
+                mcdInfo.StopTime = mcTimeStampEnd.GetLocalDateTime();
 
                 recordingHeader.TimeStamp = mcTimeStampStart.GetLocalDateTimeTicks();
                 // Ticks are 100 ns, so dividing by 10 gives the duration in microseconds.
@@ -319,9 +319,9 @@ namespace Branelor.DataInterface
                 int recordingMode = streamFile.GetRecordingMode();
                 int sweepCount = streamFile.GetSweepCount();
                 if (recordingMode == 0)
-                    info2.IsTriggeredFile = sweepCount > 1;
+                    mcdInfo.IsTriggeredFile = sweepCount > 1;
                 else if (recordingMode == 1)
-                    info2.IsTriggeredFile = true;
+                    mcdInfo.IsTriggeredFile = true;
 
                 string reportString = String.Empty;
                 MeaLayout mealayout = null;
@@ -334,7 +334,7 @@ namespace Branelor.DataInterface
 
                     mealayout = new MeaLayout();
                     mealayout.Load(filePath);
-                    info2.MeaName = mealayout.MeaName;
+                    mcdInfo.MeaName = mealayout.MeaName;
 
                     for (int streamArrayIndex = 0; streamArrayIndex < streamFile.GetStreamCount(); streamArrayIndex++)
                     {
@@ -376,10 +376,10 @@ namespace Branelor.DataInterface
                             CreateAnalogStreamRecording(ss, hardwareIDsOfStream, recordingHeader);
 
                             _sspFromMcd.AllSettings.Add(ss);
-                            info2.TotalElectrodeChannels = electrodeChannelHWIDsForMea.Count;
-                            info2.SelectedElectrodeChannels = hardwareIDsOfStream.Count;
-                            info2.ElectrodeSampleRate = (decimal)stream.GetSampleRate();
-                            info2.ElectrodeRawData = true;
+                            mcdInfo.TotalElectrodeChannels = electrodeChannelHWIDsForMea.Count;
+                            mcdInfo.SelectedElectrodeChannels = hardwareIDsOfStream.Count;
+                            mcdInfo.ElectrodeSampleRate = (decimal)stream.GetSampleRate();
+                            mcdInfo.ElectrodeRawData = true;
 
                             // Sizes need a full pass over all chunks, so it is skipped while only
                             // listing files.
@@ -429,10 +429,10 @@ namespace Branelor.DataInterface
                             CreateAnalogStreamRecording(ss, hardwareIDsOfStream, recordingHeader);
 
                             _sspFromMcd.AllSettings.Add(ss);
-                            info2.TotalAnalogChannels = channelList.Count;
-                            info2.SelectedAnalogChannels = hardwareIDsOfStream.Count;
-                            info2.AnalogSampleRate = (decimal)stream.GetSampleRate();
-                            info2.AnalogRawData = true;
+                            mcdInfo.TotalAnalogChannels = channelList.Count;
+                            mcdInfo.SelectedAnalogChannels = hardwareIDsOfStream.Count;
+                            mcdInfo.AnalogSampleRate = (decimal)stream.GetSampleRate();
+                            mcdInfo.AnalogRawData = true;
 
                             if (!loadingFileList)
                             {
@@ -473,10 +473,10 @@ namespace Branelor.DataInterface
                             CreateAnalogStreamRecording(ss, hardwareIDsOfStream, recordingHeader);
 
                             _sspFromMcd.AllSettings.Add(ss);
-                            info2.TotalDigitalChannels = channelList.Count;
-                            info2.SelectedDigitalChannels = hardwareIDsOfStream.Count;
-                            info2.DigitalSampleRate = (decimal)stream.GetSampleRate();
-                            info2.DigitalRawData = true;
+                            mcdInfo.TotalDigitalChannels = channelList.Count;
+                            mcdInfo.SelectedDigitalChannels = hardwareIDsOfStream.Count;
+                            mcdInfo.DigitalSampleRate = (decimal)stream.GetSampleRate();
+                            mcdInfo.DigitalRawData = true;
 
                             if (!loadingFileList)
                             {
@@ -534,7 +534,7 @@ namespace Branelor.DataInterface
                                 }
                             }
 
-                            info2.HasTriggerEvents = true;
+                            mcdInfo.HasTriggerEvents = true;
                         }
                         else if (bufferPrefix == McdGuidManager.SPIKE_STREAM_PREFIX)
                         {
@@ -568,7 +568,7 @@ namespace Branelor.DataInterface
                                 CreateAnalogStreamRecording(ss, hardwareIDsOfStream, recordingHeader);
 
                                 _sspFromMcd.AllSettings.Add(ss);
-                                info2.FilterData = true;
+                                mcdInfo.FilterData = true;
 
                                 if (!loadingFileList)
                                 {
@@ -613,7 +613,7 @@ namespace Branelor.DataInterface
                                 CreateAnalogStreamRecording(ss, hardwareIDsOfStream, recordingHeader);
 
                                 _sspFromMcd.AllSettings.Add(ss);
-                                info2.FilterData = true;
+                                mcdInfo.FilterData = true;
 
                                 if (!loadingFileList)
                                 {
@@ -679,7 +679,7 @@ namespace Branelor.DataInterface
                             _sspFromMcd.AllSettings.Add(ss);
                             _sspFromMcd.AllSettings.Add(ts);
 
-                            info2.SpikeCutoutData = true;
+                            mcdInfo.SpikeCutoutData = true;
 
                             // Maps the spike event channel number to its hardware ID; Add throws
                             // if the same buffer ID shows up twice.
@@ -811,29 +811,29 @@ namespace Branelor.DataInterface
                                 }
                             }
 
-                            info2.HasTriggerEvents = true;
+                            mcdInfo.HasTriggerEvents = true;
                         }
                     }
                 }
                 else
                 {
-                    info2.MeaName = meaTypeFromLsbNetFile;
+                    mcdInfo.MeaName = meaTypeFromLsbNetFile;
                 }
 
-                info2.SpikeCutoutToolTip = string.Empty;
+                mcdInfo.SpikeCutoutToolTip = string.Empty;
                 for (int i = 0; i < _filterStreamTooltips.Count; i++)
                 {
                     if (i == 0)
                     {
-                        info2.SpikeCutoutToolTip += _filterStreamTooltips[i];
+                        mcdInfo.SpikeCutoutToolTip += _filterStreamTooltips[i];
                     }
                     else
                     {
-                        info2.SpikeCutoutToolTip = info2.SpikeCutoutToolTip + Environment.NewLine + _filterStreamTooltips[i];
+                        mcdInfo.SpikeCutoutToolTip = mcdInfo.SpikeCutoutToolTip + Environment.NewLine + _filterStreamTooltips[i];
                     }
                 }
 
-                mcdFileInfo = info2;
+                mcdFileInfo = mcdInfo;
 
                 // Any failure while sizing streams fails the whole open, though the file info is
                 // still returned.
@@ -844,7 +844,7 @@ namespace Branelor.DataInterface
 
                 this.FileHdr = new FileHeader();
                 // The recording start is passed as the header date.
-                return CreateFileHeader(mealayout, mcTimeStampStart.GetLocalDateTime(), mcTimeStampStart.GetLocalDateTimeTicks(), info2.SwVersion);
+                return CreateFileHeader(mealayout, mcTimeStampStart.GetLocalDateTime(), mcTimeStampStart.GetLocalDateTimeTicks(), mcdInfo.SwVersion);
             }
             mcdFileInfo = null;
             // Reached only when the file could not be opened.
