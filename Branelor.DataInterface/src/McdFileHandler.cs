@@ -914,7 +914,7 @@ namespace Branelor.DataInterface
         /// <summary>
         /// A null layout still fills the header but reports failure.
         /// </summary>
-        private ResultTuple CreateFileHeader(MeaLayout meaLayout, System.DateTime recordingEnd, long recordingEndInTicks, string fileVersion)
+        private ResultTuple CreateFileHeader(MeaLayout meaLayout, System.DateTime recordingStart, long recordingStartInTicks, string fileVersion)
         {
             var result = ResultTuple.CreateOkTuple();
             FileHeader fileHeader = FileHdr;
@@ -972,8 +972,8 @@ namespace Branelor.DataInterface
             fileHeader.ProgramVersion = fileVersion;
 
             this.FileHdr = fileHeader;
-            this.FileHdr.Date = recordingEnd;
-            this.FileHdr.DateTicks = recordingEndInTicks;
+            this.FileHdr.Date = recordingStart;
+            this.FileHdr.DateTicks = recordingStartInTicks;
 
             return result;
         }
