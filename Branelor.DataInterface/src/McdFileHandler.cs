@@ -385,7 +385,7 @@ namespace Branelor.DataInterface
                             // listing files.
                             if (!loadingFileList)
                             {
-                                ResultTuple result = CreateAnalogFilterStream(hardwareIDsOfStream, ss, recordingHeader);
+                                ResultTuple result = DetermineAnalogStreamSizes(hardwareIDsOfStream, ss, recordingHeader);
                                 if (!result.IsOK())
                                 {
                                     reportString += result.Message;
@@ -436,7 +436,7 @@ namespace Branelor.DataInterface
 
                             if (!loadingFileList)
                             {
-                                ResultTuple result = CreateAnalogFilterStream(hardwareIDsOfStream, ss, recordingHeader);
+                                ResultTuple result = DetermineAnalogStreamSizes(hardwareIDsOfStream, ss, recordingHeader);
                                 if (!result.IsOK())
                                 {
                                     reportString += result.Message;
@@ -480,7 +480,7 @@ namespace Branelor.DataInterface
 
                             if (!loadingFileList)
                             {
-                                ResultTuple result = CreateAnalogFilterStream(hardwareIDsOfStream, ss, recordingHeader);
+                                ResultTuple result = DetermineAnalogStreamSizes(hardwareIDsOfStream, ss, recordingHeader);
                                 if (!result.IsOK())
                                 {
                                     reportString += result.Message;
@@ -572,7 +572,7 @@ namespace Branelor.DataInterface
 
                                 if (!loadingFileList)
                                 {
-                                    ResultTuple result = CreateAnalogFilterStream(hardwareIDsOfStream, ss, recordingHeader);
+                                    ResultTuple result = DetermineAnalogStreamSizes(hardwareIDsOfStream, ss, recordingHeader);
                                     if (!result.IsOK())
                                     {
                                         reportString += result.Message;
@@ -617,7 +617,7 @@ namespace Branelor.DataInterface
 
                                 if (!loadingFileList)
                                 {
-                                    ResultTuple result = CreateAnalogFilterStream(hardwareIDsOfStream, ss, recordingHeader);
+                                    ResultTuple result = DetermineAnalogStreamSizes(hardwareIDsOfStream, ss, recordingHeader);
                                     if (!result.IsOK())
                                     {
                                         reportString += result.Message;
@@ -882,7 +882,7 @@ namespace Branelor.DataInterface
         /// Derives the samples per channel from chunk sizes: bytes over 2 for samples, over the
         /// channel count, e.g. 2,560 bytes with 64 channels gives 20.
         /// </summary>
-        private ResultTuple CreateAnalogFilterStream(List<int> hardwareIdsOfAnalogStream, 
+        private ResultTuple DetermineAnalogStreamSizes(List<int> hardwareIdsOfAnalogStream, 
             SampledDataStreamSettings streamSettings, 
             RecordingHeader recordingHeader)
         {
