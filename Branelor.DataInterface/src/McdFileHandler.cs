@@ -1727,9 +1727,9 @@ namespace Branelor.DataInterface
         /// </summary>
         private bool NextBufferAvailable(Guid stream)
         {
-            foreach (int chunkHasBeekRead in this.channelHasBeenRead[stream].Keys.ToList())
+            foreach (int channelId in this.channelHasBeenRead[stream].Keys.ToList())
             {
-                if (!this.channelHasBeenRead[stream][chunkHasBeekRead])
+                if (!this.channelHasBeenRead[stream][channelId])
                 {
                     return false;
                 }
