@@ -1941,12 +1941,12 @@ namespace Branelor.DataInterface
         /// Emits one event per changed bit of a 16-bit digital word; the value is 1 for a rising
         /// and 0 for a falling edge.
         /// </summary>
-        private static List<DataEvent<int>> extractDigitalEvents(long timestamp, int index, int bits, int lastdata, int data)
+        private static List<DataEvent<int>> extractDigitalEvents(long timestamp, int index, int tickDeltaUs, int lastdata, int data)
         {
             List<DataEvent<int>> result = new List<DataEvent<int>>();
             // The sample index times the sample period in µs gives the edge's offset from the
             // chunk start, e.g. index 3 at 40 µs adds 120.
-            long stamp = timestamp + (index * bits);
+            long stamp = timestamp + (index * tickDeltaUs);
             // XOR leaves exactly the bits that differ between the two samples.
             int changed = lastdata ^ data;
             for (int i = 0; i < 16; i++)
