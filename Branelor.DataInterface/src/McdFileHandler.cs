@@ -1963,7 +1963,7 @@ namespace Branelor.DataInterface
         /// Builds the event list for all sixteen bits by scanning the whole digital stream once for
         /// level changes.
         /// </summary>
-        private Dictionary<int, List<DataEvent<int>>> GetDigitalEvents(Guid stream, int dataType)
+        private Dictionary<int, List<DataEvent<int>>> GetDigitalEvents(Guid stream, int typeSize)
         {
             var events = new Dictionary<int, List<DataEvent<int>>>();
             foreach (var i in Enumerable.Range(0, 16)) events[i] = new List<DataEvent<int>>();
@@ -1980,7 +1980,7 @@ namespace Branelor.DataInterface
 
             do
             {
-                chunk = this.ReadNextAnalog<int>(stream, hwid, dataType);
+                chunk = this.ReadNextAnalog<int>(stream, hwid, typeSize);
                 if (chunk == null) break;
                 // The first sample becomes the reference level, so the start of the recording
                 // never counts as an edge.
