@@ -1123,9 +1123,9 @@ public class StreamSettingsPersistent
 
         if (HasSweeps())
         {
-            var timestampSettings = this.GetSweepsSettings();
+            var sweepsSettings = this.GetSweepsSettings();
             info.SweepsToolTip = string.Empty;
-            foreach (var foreachItem in timestampSettings.WithIndex())
+            foreach (var foreachItem in sweepsSettings.WithIndex())
             {
                 var streamSetting = foreachItem.Value;
                 if (!(streamSetting.StreamID.SourceInstrumentID is null))
@@ -1144,9 +1144,9 @@ public class StreamSettingsPersistent
         
         if (HasFilterData())
         {
-            var timestampSettings = this.GetFilterDataSettings();
+            var filterSettings = this.GetFilterDataSettings();
             info.FilterToolTip = string.Empty;
-            foreach (var foreachItem in timestampSettings.WithIndex())
+            foreach (var foreachItem in filterSettings.WithIndex())
             {
                 var streamSetting = foreachItem.Value;
                 if (!(streamSetting.StreamID.SourceInstrumentID is null))
@@ -1166,11 +1166,11 @@ public class StreamSettingsPersistent
         
         if (HasCrossChannelData())
         {
-            var timestampSettings = this.GetCrossChannelDataSettings();
+            var crossChannelSettings = this.GetCrossChannelDataSettings();
             // Cross-channel data shares FilterToolTip with filter data, so its entries follow the
             // filter entries written just above.
             info.FilterToolTip = HasFilterData() && !string.IsNullOrEmpty(info.FilterToolTip) ? info.FilterToolTip + ", " : string.Empty;
-            foreach (var foreachItem in timestampSettings.WithIndex())
+            foreach (var foreachItem in crossChannelSettings.WithIndex())
             {
                 var streamSetting = foreachItem.Value;
                 if (!(streamSetting.StreamID.SourceInstrumentID is null))
