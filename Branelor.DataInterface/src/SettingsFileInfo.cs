@@ -1971,7 +1971,7 @@ namespace Branelor.DataInterface
         {
             // Only the file name without extension is kept, so a data file path with any
             // extension, or none, yields the same base name used for the settings file.
-            string settingsFilePathWithFileName = Path.GetFileNameWithoutExtension(dataFilePath);            
+            string baseFileName = Path.GetFileNameWithoutExtension(dataFilePath);            
             
             // GetDirectoryName returns null for a root path and throws on an invalid path; the
             // result is used both to open the settings and as PathToDataFiles.
@@ -1983,7 +1983,7 @@ namespace Branelor.DataInterface
             
             // The out parameters streamSettings and expSettingsInfo are read only when the result
             // is OK.
-            var openSettingsResult = fileHandler.OpenSettingsFile(settingsFilePathWithFileName, out streamSettings, doLoadExperimentInfo, out expSettingsInfo);
+            var openSettingsResult = fileHandler.OpenSettingsFile(baseFileName, out streamSettings, doLoadExperimentInfo, out expSettingsInfo);
 
             if (openSettingsResult.IsOK())
             {
@@ -2000,8 +2000,8 @@ namespace Branelor.DataInterface
                 // BaseFileName and FileName both receive the extensionless name;
                 // GetAllFilesBelongingToBaseName combines BaseFileName with PathToDataFiles, so
                 // both must be set before it is called.
-                info.BaseFileName = settingsFilePathWithFileName;
-                info.FileName = settingsFilePathWithFileName;
+                info.BaseFileName = baseFileName;
+                info.FileName = baseFileName;
 
                 // MakeSettingsFileInfo runs after the path and name fields are set and before the
                 // error type, layout and multi-device fields below, so those later assignments
