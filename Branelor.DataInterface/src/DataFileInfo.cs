@@ -291,8 +291,7 @@ namespace Branelor.DataInterface
             // Writes only the members not marked YAXDontSerialize, so FileGuid, FileDate,
             // CultureName, the trigger types and the stream GUIDs are never written and come back
             // as default values after a load.
-            string x = YaxSerialization.ToXmlString(this);
-            return x;
+            return YaxSerialization.ToXmlString(this);
         }
 
         public static ResultTuple FromXmlString(string xmlString, out DataFileInfo settings)
