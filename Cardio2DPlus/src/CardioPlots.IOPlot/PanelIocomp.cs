@@ -262,7 +262,7 @@ namespace CardioPlots.IOPlot
         /// </summary>
         internal static long HalfRange(string selection)
         {
-            return Branelor.Tools.Convert.Time(selection ?? "") * 1000;
+            return Branelor.Tools.Convert.Voltage(selection ?? "");
         }
 
         private void SetYRange(string selection)
