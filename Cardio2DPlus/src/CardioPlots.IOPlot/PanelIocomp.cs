@@ -455,7 +455,7 @@ namespace CardioPlots.IOPlot
         /// Adds a trace, replacing one with the same ID. symbols draws the points as dots,
         /// pointsOnly hides the line between them.
         /// </summary>
-        public void AddTrace(int id, string name, bool symbols, bool b, bool pointsOnly)
+        public void AddTrace(int id, string name, bool symbols, bool unused, bool pointsOnly)
         {
             this.RemoveTrace(id);
             Color color = colors[this.pane.CurveList.Count % colors.Length];
@@ -471,10 +471,10 @@ namespace CardioPlots.IOPlot
         }
 
         /// <summary>Removes all traces and adds this one.</summary>
-        public void SetSingleTrace(int id, string name, bool symbols, bool b, bool pointsOnly)
+        public void SetSingleTrace(int id, string name, bool symbols, bool unused, bool pointsOnly)
         {
             this.RemoveTraces();
-            this.AddTrace(id, name, symbols, b, pointsOnly);
+            this.AddTrace(id, name, symbols, unused, pointsOnly);
         }
 
         public bool HasTrace(int id)
