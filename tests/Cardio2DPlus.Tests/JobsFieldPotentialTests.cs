@@ -72,7 +72,7 @@ namespace Cardio2DPlus.Tests
             typeof(System.Windows.Forms.Control).GetMethod("OnMouseDown", any).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)(cell.X + cell.Width / 2), (int)(cell.Y + cell.Height / 2), 0) });
         }
 
-        /// <summary>Job 3: the ROI fills the grid and the zoomed trace; a clicked electrode is zoomed and
+        /// <summary>The ROI fills the grid and the zoomed trace; a clicked electrode is zoomed and
         /// clicked again removed; another electrode or recording changes the traces.</summary>
         [Fact]
         public void TheROIFillsGridAndZoomAClickTogglesAZoomedTraceAndSwitchesChangeTheTraces()
@@ -121,7 +121,7 @@ namespace Cardio2DPlus.Tests
             });
         }
 
-        /// <summary>Job 4: the map at the cursor, redrawn by its settings dialog; the movie over the
+        /// <summary>The map at the cursor, redrawn by its settings dialog; the movie over the
         /// interval started, paused, resumed and stopped while it is recorded to an AVI.</summary>
         [Fact]
         public void TheMapFollowsCursorAndSettingsAndARecordedMoviePausesResumesAndStops()
@@ -184,7 +184,7 @@ namespace Cardio2DPlus.Tests
             });
         }
 
-        /// <summary>Job 5: an unticked recording is not analysed and a cut-out region yields no beats.</summary>
+        /// <summary>An unticked recording is not analysed and a cut-out region yields no beats.</summary>
         [Fact]
         public void AnUntickedRecordingGetsNoResultsAndACutOutNoBeats()
         {

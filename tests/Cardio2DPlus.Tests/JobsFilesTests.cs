@@ -27,7 +27,7 @@ namespace Cardio2DPlus.Tests
             }, job);
         }
 
-        /// <summary>Jobs 1 and 2: the five tabs, the settings tree and the recording list fill; a settings
+        /// <summary>The five tabs, the settings tree and the recording list fill; a settings
         /// file with another GUID is refused with its message and the loaded settings stay.</summary>
         [Fact]
         public void TheMainWindowOpensARecordingAndRefusesASettingsFileOfAnotherGUID()
@@ -50,7 +50,7 @@ namespace Cardio2DPlus.Tests
             });
         }
 
-        /// <summary>Job 9: File > Save Result File backs the earlier pair of files up as __backup1, __backup2;
+        /// <summary>File > Save Result File backs the earlier pair of files up as __backup1, __backup2;
         /// reopening the raw data file with its results beside it loads both.</summary>
         [Fact]
         public void SavingBacksUpEarlierResultsAndReopeningTheRawDataFileLoadsThem()
@@ -78,7 +78,7 @@ namespace Cardio2DPlus.Tests
             });
         }
 
-        /// <summary>Job 10: the export dialog names each recording with its own dose, and each of its five
+        /// <summary>The export dialog names each recording with its own dose, and each of its five
         /// buttons writes its CSV file under the name it proposes.</summary>
         [Fact]
         public void TheExportDialogNamesTheDosesAndWritesItsFiveFiles()
@@ -127,7 +127,7 @@ namespace Cardio2DPlus.Tests
             });
         }
 
-        /// <summary>Job 11: Help > About shows the assembly's product, version, description, copyright and
+        /// <summary>Help > About shows the assembly's product, version, description, copyright and
         /// company, all within its label.</summary>
         [Fact]
         public void AboutShowsTheAssemblyInformationInFull()
