@@ -99,6 +99,12 @@ namespace Cardio2DPlus.Tests
                 Pump(() => control.GetTaskState(Control.enTask.CreateFPMovie) == Control.enTaskState.Finished);
                 Assert.InRange(frame, 2400000, 2600000);
 
+                // the ROI widened to the left keeps the cursor and the interval that lie inside it
+                PropertyPlotRawData zoomed = Field<PropertyPlotRawData>(form, "propTabFPZoomedRawData");
+                roi.SetCursorXInterval(1000000, 3000000, true);
+                Pump(() => control.GetTaskState(Control.enTask.UpdateRawDataROI) == Control.enTaskState.Finished);
+                Assert.Equal((2500000L, 2400000L, 2600000L), (zoomed.CursorXTimeStamp, zoomed.CursorXIntervalTimeStamp1, zoomed.CursorXIntervalTimeStamp2));
+
                 // the end of the user's drag of the ROI edges (PlotGestureTests drags one)
                 roi.SetCursorXInterval(500000, 2000000, true);
                 Pump(() => control.GetTaskState(Control.enTask.UpdateRawDataROI) == Control.enTaskState.Finished);

@@ -66,15 +66,23 @@ namespace CardioPlots.IOPlot
             this.SetMovieRunning(false);
         }
 
+        /// <summary>The view's XMin before the program set a new one, until XSpan is set.</summary>
+        private long? xMinBefore;
+
         /// <summary>
-        /// X range in µs as the program sets it (the ROI): a cursor or interval outside the new range
-        /// is brought into it at the place it held in the old view. The user's panning, zooming and
-        /// Go to Cursor set the base range and leave the cursors where they are.
+        /// X range in µs as the program sets it (the ROI), XMin then XSpan: once XSpan is set, a
+        /// cursor or interval outside the new range is brought into it at the place it held in the
+        /// old view. The user's panning, zooming and Go to Cursor set the base range and leave the
+        /// cursors where they are.
         /// </summary>
         public new long XMin
         {
             get { return base.XMin; }
-            set { this.SetXRange(value, base.XSpan); }
+            set
+            {
+                this.xMinBefore = base.XMin;
+                base.XMin = value;
+            }
         }
 
         public new long XSpan
@@ -85,7 +93,8 @@ namespace CardioPlots.IOPlot
 
         private void SetXRange(long min, long span)
         {
-            long oldMin = base.XMin, oldSpan = base.XSpan;
+            long oldMin = this.xMinBefore ?? base.XMin, oldSpan = base.XSpan;
+            this.xMinBefore = null;
             base.XMin = min;
             base.XSpan = span;
             span = base.XSpan;
