@@ -88,14 +88,13 @@ namespace CardioPlots.IOPlot
         public new long XSpan
         {
             get { return base.XSpan; }
-            set { this.SetXRange(base.XMin, value); }
+            set { this.SetXRange(value); }
         }
 
-        private void SetXRange(long min, long span)
+        private void SetXRange(long span)
         {
-            long oldMin = this.xMinBefore ?? base.XMin, oldSpan = base.XSpan;
+            long min = base.XMin, oldMin = this.xMinBefore ?? min, oldSpan = base.XSpan;
             this.xMinBefore = null;
-            base.XMin = min;
             base.XSpan = span;
             span = base.XSpan;
             Func<long, bool> inside = x => x >= min && x <= min + span;
